@@ -1,0 +1,553 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+namespace Dungeon
+{
+	[System.Serializable]
+	public class AssaultDamage
+	{
+		//Descriptors of how critical damage is to be computed.
+		public enum CriticalCalc
+		{
+			MAX,
+			ROLLS,
+			MULTIPLY
+		};
+
+		[Header("Normal")]
+
+		[SerializeField]
+		private AspectInfo m_aspect = null;
+		[SerializeField]
+		private int m_damageRolls = 0;
+		[SerializeField]
+		private int m_damageDie = 0;
+
+		[Header("Critical")]
+
+		[SerializeField]
+		private CriticalCalc m_critcalCalc = CriticalCalc.MAX;
+		[SerializeField]
+		//Number of rools, or number to add to rolls (see criticalCalc)
+		private int m_critcalValue = 0;
+
+		public AspectInfo aspect
+		{
+			get
+			{
+				return m_aspect;
+			}
+		}
+
+		public int damageMin
+		{
+			get
+			{
+				return m_damageRolls;
+			}
+		}
+
+		public int damageMax
+		{
+			get
+			{
+				return m_damageDie * m_damageRolls;
+			}
+		}
+
+		public CriticalCalc critcalCalc
+		{
+			get
+			{
+				return m_critcalCalc;
+			}
+		}
+
+		public int criticalMin
+		{
+			get
+			{
+				switch(m_critcalCalc)
+				{
+					default:
+					case CriticalCalc.MAX:
+						return damageMax;
+					case CriticalCalc.ROLLS:
+						return m_critcalValue;
+					case CriticalCalc.MULTIPLY:
+						return m_damageRolls * m_critcalValue;
+				}
+			}
+		}
+
+		public int criticalMax
+		{
+			get
+			{
+				switch(m_critcalCalc)
+				{
+					default:
+					case CriticalCalc.MAX:
+						return damageMax;
+					case CriticalCalc.ROLLS:
+						//This doesn't really make sense, but is the basis for the critical
+						//description calc.
+						return m_damageDie * m_critcalValue;
+					case CriticalCalc.MULTIPLY:
+						return m_damageDie * m_damageRolls * m_critcalValue;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Rolls one attack's damage in hit points, already multiplied by the master hit point
+		/// scale. A miss always returns 0 and ignores the boost.
+		/// </summary>
+		public int RollDamage(Thing.BoolHit hit, int damagePercent, BoostData boost, AssaultSkill skill)
+		{
+			if(Thing.BoolHit.MISS == hit)
+				return 0;
+
+			int hitPointScale = Master.instance.hitPointScale;
+			int baseDamage = 0;
+			int resultDamage = 0;
+
+			// MAX criticals skip rolling and deal the full die maximum. Example: 3 rolls of a d6
+			// at scale 10 gives 3*6*10 = 180, before skill and boost.
+			if(hit == Thing.BoolHit.CRITICAL && m_critcalCalc == CriticalCalc.MAX)
+			{
+				// This check can never be true inside this branch, so the error is never logged.
+				if(m_critcalCalc != CriticalCalc.MAX)
+				{
+					Debug.LogError("Critical max value != 0");
+				}
+				resultDamage = damageMax * hitPointScale;
+
+				//Damage multiple depends on if there is a skill and on whether it has a multiple
+				if(skill != null && skill.damageMultiply > 0)
+				{
+					resultDamage *= skill.damageMultiply;
+					Debug.Log("Skill max damage multiply: " + skill.damageMultiply);
+					Debug.Log("Skill damage: " + resultDamage);
+				}
+			}
+			else 
+			{
+				//Critical can be a multiple or can be an add depending on
+				//hit type. The multiple/add is to roll counts rather than 
+				//simply 5x maximum damage.
+
+				//Get the base damage role counts
+				baseDamage = m_damageRolls;
+
+				//If the hit is critical, change roll count accordingly
+				if(hit == Thing.BoolHit.CRITICAL) 
+				{
+					// With a critical value of zero or less, the critical is logged as an error
+					// and rolled as a normal hit.
+					if(m_critcalValue <= 0) 
+					{
+						Debug.LogError("Critical value <= 0");
+					} 
+					else if(m_critcalCalc == CriticalCalc.MULTIPLY) 
+					{
+						baseDamage *= m_critcalValue;
+					} 
+					else 
+					{
+						baseDamage += m_critcalValue;
+					}
+				}
+
+				//Factor the skill into the roll counts (again a multiple)
+				if(skill != null && skill.damageMultiply > 0)
+				{
+					baseDamage *= skill.damageMultiply;
+				}
+
+				//We can't do partial damage!
+				//Which means because of scaling, we always do at least 1.
+
+				int damageMax = Mathf.Max(hitPointScale, (m_damageDie * hitPointScale * damagePercent) / 100);
+				
+				// With zero rolls the loop never runs and only the boost bonus, if any, is added.
+				for(int i = 0; i < baseDamage; i++)
+				{
+					// The int overload of Random.Range excludes its upper bound, so the +1 is
+					// needed to reach damageMax.
+					resultDamage += UnityEngine.Random.Range(hitPointScale, damageMax + 1);
+				}
+			}
+
+			//Finally for any boost add the bonus damage as is (not multipled)
+			if(boost != null)
+			{
+				// The boost bonus skips the die and percent scaling, but the skill multiplier
+				// still applies to it.
+				int bonusDamage = boost.bonus * hitPointScale;
+				if(skill != null && skill.damageMultiply > 0)
+				{
+					bonusDamage *= skill.damageMultiply;					
+					Debug.Log("Skill boost multiply: " + skill.damageMultiply);
+				}
+				
+				resultDamage += bonusDamage;
+			}
+
+			return resultDamage;
+		}
+
+		/// <summary>
+		/// Builds the display values: the maximum normal damage, plus a second critical entry only
+		/// when a boost is given. baseDamage is added before scaling.
+		/// </summary>
+		public List<SlotValueData> GetDamageValues(BoostData boost, int baseDamage)
+		{
+			var resultValues = new List<SlotValueData>();
+			int hitPointScale = Master.instance.hitPointScale;
+
+			int resultDamage = (damageMax + baseDamage) * hitPointScale;
+			if(boost != null)
+			{
+				resultDamage += boost.bonus * hitPointScale;
+			}
+
+			if(resultDamage > 0) //Should always be...
+			{			
+				//Generate output damage, could be critical, could be normal
+				var slotData = new SlotValueData(m_aspect.iconSprite, resultDamage.ToString());
+				resultValues.Add(slotData);
+
+				//If there is a boost, generate a critical damage value
+				if(boost != null)
+				{
+					var criticalAspect = (boost.criticalAspect != null) ? boost.criticalAspect : m_aspect;
+					// The boost's criticalMax is scaled by the hit point scale, but this weapon's
+					// own critical settings are not used here.
+					var criticalDamage = boost.criticalMax * hitPointScale;
+					slotData = new SlotValueData(criticalAspect.iconSprite, criticalDamage .ToString());
+					resultValues.Add(slotData);
+				}
+			}
+
+			return resultValues;
+		}
+
+	} //class AssaultDamage
+
+	//Used for saving single side's dungeons
+	public class DungeonSave
+	{
+		/// <summary>
+		/// Parsing rejects any version but this one, so bumping it makes older saves fail to load.
+		/// </summary>
+		private const int SAVE_VERSION_LATEST = 1;
+
+		public string location;
+
+		public int stars;
+
+		public DungeonSave() 
+		{
+		}
+
+		public DungeonSave(string newLocation, int newStars)
+		{
+			location = newLocation;
+			stars = newStars;
+		}
+
+		public DungeonSave(DungeonSave copy) 
+		{
+			location = copy.location;
+			stars = copy.stars;
+		}
+
+		/// <summary>
+		/// Writes version, location and stars as attributes. ParseXml reads back exactly these
+		/// names.
+		/// </summary>
+		public System.Xml.XmlElement GetXml(System.Xml.XmlDocument xmlDoc) 
+		{
+			var xmlDungeon = xmlDoc.CreateElement("dungeon");
+	        QuareVia.XmlHelper.SetAttribute(xmlDoc, xmlDungeon, "version", SAVE_VERSION_LATEST.ToString());
+	        QuareVia.XmlHelper.SetAttribute(xmlDoc, xmlDungeon, "location", location);
+	        QuareVia.XmlHelper.SetAttribute(xmlDoc, xmlDungeon, "stars", stars.ToString());
+			return xmlDungeon;	
+		}
+
+		//Null on failure
+		public static DungeonSave ParseXml(System.Xml.XmlElement xmlDungeon)
+		{
+			var dungeonSave = new DungeonSave();
+
+			if(xmlDungeon.Name != "dungeon")
+			{
+				Debug.LogError("DungeonSave name mismatch: " + xmlDungeon.Name + "!=" + "dungeon");
+				return null;
+			}
+
+			int version;
+			if(!QuareVia.XmlHelper.GetAttributeInt(xmlDungeon, "version", out version) || version != SAVE_VERSION_LATEST) 
+			{
+	            Debug.LogError("DungeonSave version mismatch: " + version + "!=" + SAVE_VERSION_LATEST);
+	            return null;
+	        }
+
+			if(!QuareVia.XmlHelper.GetAttributeString(xmlDungeon, "location", out dungeonSave.location))
+				return null;
+
+			if(!QuareVia.XmlHelper.GetAttributeInt(xmlDungeon, "stars", out dungeonSave.stars))
+				return null;
+
+			return dungeonSave;
+		}
+
+	} //class DungeonSave
+
+	[System.Serializable]
+	public class VocationContent
+	{
+		[Header("Content")]
+		[SerializeField]
+		private VocationData m_vocation = null;
+		[SerializeField]
+		private List<ScriptableObject> m_stores = null;
+
+		public string vocation
+		{
+			get
+			{
+				return m_vocation.name;	
+			}
+		}
+
+		/// <summary>
+		/// Appends in list order. m_stores must not be null.
+		/// </summary>
+		public void AppendStores(List<ScriptableObject> stores)
+		{
+			foreach(var store in m_stores)
+			{
+				stores.Add(store);
+			}
+		}
+
+	} //class VocationContent
+
+	[System.Serializable]
+	public class RangeContent
+	{
+		[Header("Level")]
+
+		[SerializeField]
+		private int m_level = 0;
+		[SerializeField]
+		//Use decimal chance to simulate scarcity for higher levels
+		private float m_chance = 0;
+		[SerializeField]
+		//For plunder instead of artifacts
+		private bool m_scarce = false;
+
+		public void AppendStores(List<ScriptableObject> stores)
+		{
+			var scarcity = m_scarce ? LevelPlunder.Include.SCARCE_STUFF : LevelPlunder.Include.ANY_STUFF;
+
+			// The chance gives whole draws plus a fractional chance of one more. Example: 2.3
+			// gives two sure draws, then one more draw with chance 0.3. A zero or negative chance
+			// gives none.
+			for(var val = m_chance;val > 0;val--)
+			{
+				if(val >= 1 || val >= Random.Range(0f, 1f))
+				{
+					// A null result from the plunder lookup is skipped, so fewer items than draws
+					// can be added.
+					var store = LevelPlunder.GetRandomPlunder(m_level, scarcity);
+					if(store != null)
+					{
+						stores.Add(store);
+					}
+				}
+			}
+		}
+	} //class RangeContent
+
+	[System.Serializable]
+	public class RandomContent
+	{
+		[SerializeField]
+		[Header("Random")]
+		//Use decimal chance to simulate scarcity for higher levels
+		private float m_chance = 0;		
+		[SerializeField]
+		private List<ScriptableObject> m_plunder = null;
+
+		public void AppendStores(List<ScriptableObject> stores)
+		{
+			// Draws may pick the same entry more than once, so duplicates are possible.
+			if(m_chance > 0 && m_plunder.Count > 0)
+			{
+				for(var val = m_chance;val > 0;val--)
+				{
+					if(val >= 1 || val >= Random.Range(0f, 1f))
+					{
+						var index = Random.Range(0, m_plunder.Count);
+						var store = m_plunder[index];
+						if(store != null)
+						{
+							stores.Add(store);
+						}
+					}
+				}
+			}
+		}
+	} //class RandomContent
+
+	[System.Serializable]
+	public class LevelContent
+	{
+		[Header("Treasure")]
+		
+		[SerializeField]
+		private List<ScriptableObject> m_stores = null;
+		[SerializeField]
+		private List<VocationContent> m_vocations = null;
+		[SerializeField]
+		private List<RangeContent> m_levelRange = null;
+		[SerializeField]
+		private RandomContent m_random = null;
+
+		[Header("Monsters")]
+
+		[SerializeField]
+		private List<ScriptableObject> m_monsters = null;
+		[SerializeField]
+		private List<ScriptableObject> m_randomMonsters = null;
+
+
+		/// <summary>
+		/// Appends in order: fixed stores, the first matching vocation's stores, range draws, then
+		/// the random portion. Only the first vocation entry with a matching name is used.
+		/// </summary>
+		public void AppendStores(string vocation, List<ScriptableObject> stores)
+		{
+			//Start by adding the level's stores
+			foreach(var store in m_stores)
+			{
+				stores.Add(store);
+			}
+
+			//Add in all the vocation specific level stores
+			foreach(var content in m_vocations)
+			{
+				if(content.vocation == vocation)
+				{
+					content.AppendStores(stores);
+					break;
+				}
+			}
+
+			//Now add in all the level based range items
+			foreach(var range in m_levelRange)
+			{
+				range.AppendStores(stores);
+			}
+
+			//Finally account for any random portion
+			m_random.AppendStores(stores);
+		}
+
+		/// <summary>
+		/// Returns a new list: every fixed monster plus at most one random pick. With an empty
+		/// random list, only the fixed monsters are returned.
+		/// </summary>
+		public List<ScriptableObject> GetMonsters()
+		{
+			//Start with those monsters certainly in the level
+			var allMonsters = new List<ScriptableObject>();
+			foreach(var monster in m_monsters)
+			{
+				allMonsters.Add(monster);
+			}
+		
+			//Add a random monster if any are listed.
+			if(m_randomMonsters.Count > 0)
+			{
+				var index = Random.Range(0, m_randomMonsters.Count);
+				allMonsters.Add(m_randomMonsters[index]);
+			}
+
+			return allMonsters;
+		}
+
+	} //class LevelContent
+
+	//For dungeon generated by level structure
+	public class DungeonData : ScriptableObject 
+	{
+		public const string RESOURCE_FOLDER = "Dungeon/Dungeons";
+
+		[SerializeField]
+		[Header("Access")]
+		private int m_levelMin = 0;
+		[SerializeField]
+		private int m_levelMax = 0;
+
+		[Header("Dungeon")]
+		
+		[SerializeField]
+		private FunTileCore.LevelData m_loadData = null;
+		[SerializeField]
+		private LevelContent m_loadContent = null;
+
+		private FunTileCore.TileStack m_loadedStack; 
+
+		public int levelMin
+		{
+			get 
+			{
+				return m_levelMin;
+			}
+		}
+
+		public int levelMax 
+		{
+			get 
+			{
+				return m_levelMax;
+			}
+		}
+
+		public FunTileCore.TileStack loadedStack
+		{
+			get
+			{
+				return m_loadedStack;
+			}
+		}
+
+		public void LoadLevel(Camera camera)
+		{
+			// The camera must be set before LoadLevel so the tile cache can be sized to its view.
+			SpriteTile.Tile.SetCamera(new Camera[] {camera}, 2);
+			m_loadedStack = SpriteTile.Tile.LoadLevel(m_loadData);
+		}
+
+		/// <summary>
+		/// Plunder is chosen anew on each call, so the random parts differ between calls.
+		/// </summary>
+		public void PopulateLevel(Player player)
+		{
+			//Start with the level specific plunder
+			var stores = new List<ScriptableObject>();
+			m_loadContent.AppendStores(player.vocation, stores);
+			Stash.SetPlunder(stores);
+
+			//Now set monsters using what might also be a random (different) list
+			var monsters = m_loadContent.GetMonsters();
+			Monster.SetMonsters(monsters);
+		}
+
+	} //class DungeonData
+
+} //namespace Dungeon

@@ -1,0 +1,617 @@
+using UnityEngine;
+using System.Collections.Generic;
+using QuareVia;
+using FunTileCore;
+
+namespace SpriteTile 
+{
+	/// <summary>
+	/// One grid cell: a container holding a sprite for each map depth plus one overlay sprite. All
+	/// start inactive with no sprite.
+	/// </summary>
+	public class LayerSprites
+	{
+		//Static objects
+		private QuareVia.ContainerCache m_container = null;
+		private QuareVia.SpriteCache[] m_caches = null;
+
+		//One dynamic layer gets special treatment
+		private QuareVia.SpriteCache m_overlay = null;
+		private const string OVERLAY_LAYER = "Overlay";
+
+		private const int TILE_ORDER = 0;
+		
+		//Managing Sprites for a Layer
+		public LayerSprites(string[] layers, Vector3 scale, ContainerCache container)
+		{
+			m_container = ContainerCache.ContainerPool.TakeFrom("Cell", container);
+			m_container.Set(Vector3.zero, Vector3.zero, scale, QuareVia.BoolActive.ACTIVE);
+
+			//Add the static items
+			m_caches = new QuareVia.SpriteCache[layers.Length];
+			for(int i = 0;i < layers.Length;i++)
+			{
+				var sprites = SpriteCache.SpritePool.TakeFrom(layers[i], m_container);
+
+				sprites.Set((Sprite)null, Tile.defaultMaterial, Color.white, layers[i], TILE_ORDER);
+				sprites.Set(Vector3.zero, Vector3.zero, Vector3.one, QuareVia.BoolActive.INACTIVE);
+
+				m_caches[i] = sprites;
+			}
+
+			//Add the dynamic item
+			m_overlay = SpriteCache.SpritePool.TakeFrom(OVERLAY_LAYER, m_container);
+			m_overlay.Set((Sprite)null, Tile.defaultMaterial, Color.white, OVERLAY_LAYER, TILE_ORDER);
+			m_overlay.Set(Vector3.zero, Vector3.zero, Vector3.one, QuareVia.BoolActive.INACTIVE);
+		}
+
+		public bool active
+		{
+			get
+			{
+				return m_container.active;
+			}
+
+			set
+			{
+				m_container.active = value;
+			}
+		}
+
+		public Vector3 position
+		{
+			get
+			{
+				return m_container.position;
+			}
+			
+			set
+			{
+				m_container.position = value;
+			}
+		}
+
+		public Vector3 scale
+		{
+			get
+			{
+				return m_container.scale;
+			}
+			
+			set
+			{
+				m_container.scale = value;
+			}
+		}
+
+		/// <summary>
+		/// Depths outside the cache range are ignored without error. A null sprite hides that
+		/// depth.
+		/// </summary>
+		public void SetSprite(int depth, Sprite sprite, float rotation, bool opaque)
+		{
+			if(depth >= 0 && depth < m_caches.Length)
+			{
+				if(sprite != null)
+				{
+					QuareVia.SpriteCache selected = m_caches[depth];
+
+					selected.sprite = sprite;
+					selected.material = opaque ? Tile.opaqueMaterial : Tile.defaultMaterial;
+					selected.eulerAngles = new Vector3(0, 0, rotation);
+
+					selected.active = true;
+				}
+				else
+				{
+					m_caches[depth].active = false;
+				}
+			}
+		}
+
+		/// <summary>
+		/// A null sprite hides the overlay. Otherwise its color is taken from the caller.
+		/// </summary>
+		public void SetOverlay(Sprite sprite, float rotation, bool opaque, Color color)
+		{
+			if(sprite != null)
+			{
+				m_overlay.sprite = sprite;
+				m_overlay.material = opaque ? Tile.opaqueMaterial : Tile.defaultMaterial;
+				m_overlay.color = color;
+				m_overlay.eulerAngles = new Vector3(0, 0, rotation);
+
+				m_overlay.active = true;
+			}
+			else
+			{
+				m_overlay.active = false;
+			}
+		}
+
+	} //class LayerSprites
+
+	//Layer Specific Stuff
+    public class LayerCamera
+    {
+		//Caches a grid of sprites sized to the camera view, and recycles them
+		//as the camera moves over the level by wrapping indices around the cache.
+
+		//Visible map range (inclusive) covered by the cache
+		public QuareVia.Int2 pLowerLeft;
+		public QuareVia.Int2 pUpperRight;
+
+		private List<List<LayerSprites>> m_sprites = new List<List<LayerSprites>>();
+
+        TileLayer m_layer;
+        TileCamera cam;
+
+		TileMap.Cell[] m_getCache = null;
+
+		//Size of the cached view in tiles
+        QuareVia.Int2 m_viewSize;
+
+		//Camera position memory, to use when camera moves...
+        QuareVia.Int2 m_lastCamPos;
+        private float m_lastCameraZ;
+        private float m_lastCameraSize;
+
+		//Camera position before the layer offset was applied
+		private Vector3 m_camPosCache;
+
+		//Initialize cache data memory
+        public LayerCamera(TileCamera camera, TileLayer layer)
+        {
+            m_layer = layer;
+			m_getCache = new TileMap.Cell[m_layer.mapDepth];
+
+            cam = camera;
+
+            m_lastCameraZ = cam.camTransform.position.z;
+            m_lastCameraSize = cam.cam.orthographicSize;
+        }
+
+		//Sizes the sprite cache to the camera view and positions all sprites.
+		//On update, returns false without changes if the view size is unchanged.
+        public bool CacheSprites(bool update, bool cameraChange)
+        {
+			bool resize = false;
+
+			//Cache off current position of camera temporarily
+		    Vector3 cachePos = cam.camTransform.position;
+
+		    Vector3 camPosCache = cam.camTransform.position;
+		    
+		    if(m_layer.offset != Vector3.zero)
+		        cam.camTransform.position -= new Vector3(m_layer.offset.x, m_layer.offset.y, 0);
+
+		    float ndcZ = -cam.camTransform.position.z;
+
+			//World corners of the camera view rectangle
+			Vector3 lowerLeft = cam.cam.ScreenToWorldPoint(new Vector3(Screen.width * cam.cam.rect.x, 
+					Screen.height * cam.cam.rect.y, ndcZ));
+			Vector3 upperRight = cam.cam.ScreenToWorldPoint(new Vector3(Screen.width * cam.cam.rect.x + Screen.width * cam.cam.rect.width, 
+					Screen.height * cam.cam.rect.y + Screen.height * cam.cam.rect.height, ndcZ));
+
+		    // The bounds are padded by 1 below and 2 above plus the camera border, so the tiles at
+		    // the edges of the view are covered.
+		    int lowerLeftX = (int)Mathf.Round(lowerLeft.x - 1f) - cam.addBorder;
+		    int upperRightX = (int)Mathf.Round(upperRight.x + 2f) + cam.addBorder;
+
+		    int lowerLeftY = (int)Mathf.Round(lowerLeft.y - 1f) - cam.addBorder;
+		    int upperRightY = (int)Mathf.Round(upperRight.y + 2f) + cam.addBorder;
+
+		    QuareVia.Int2 newViewSize = new QuareVia.Int2(upperRightX - lowerLeftX, upperRightY - lowerLeftY);
+
+			// On an update with an unchanged size, nothing is rebuilt. The camera is restored
+			// before the early return.
+			if(update && newViewSize == m_viewSize)
+			{
+		        cam.camTransform.position = camPosCache;
+				return resize;
+			}
+			else
+			{
+				resize = true;
+			}
+		
+			m_viewSize = newViewSize;
+		    
+		    int mapSizeX = (int)m_layer.mapSize.x;
+		    int mapSizeY = (int)m_layer.mapSize.y;
+		    
+		    m_lastCamPos = new QuareVia.Int2(lowerLeftX, lowerLeftY);
+		    
+		    //Nested loop generates all objects needed to display the cached view
+		    int depthWise = 0;
+			for(int yy = lowerLeftY; yy < upperRightY; ++yy)
+		    {			
+		        List<LayerSprites> depthList;
+		        if(update && depthWise < m_sprites.Count)
+		        {
+		            depthList = m_sprites[depthWise];
+		        }
+		        else
+		        {
+		            depthList = new List<LayerSprites>();
+		            m_sprites.Add(depthList);
+		        }
+		        
+				int listWise = 0;
+				for(int xx= lowerLeftX; xx < upperRightX; ++xx)
+		        {	
+		            // On an update, existing cells are reused and new cells are created only to
+		            // grow the cache. A full build always creates new cells.
+		            if(!update || (update && listWise >= depthList.Count))
+		            {
+		                LayerSprites tileObj = new LayerSprites(m_layer.mapLayers, m_layer.scale, m_layer.container);
+						
+		                depthList.Add(tileObj);
+		            }
+		            else
+		            {
+						//Keep the extra sprites around and make sure they are re-activated,
+						//they will get updated later, during refresh sprites...
+		                depthList[listWise].active = true;
+		            }
+
+		            listWise++;
+		        }
+		        
+		        //Deactivate sprites beyond the new (smaller) cache width
+				if(listWise < depthList.Count)
+		        {
+					for(int j = listWise; j < depthList.Count; j++)
+		            {
+		                depthList[j].active = false;
+		            }
+		        }
+		        
+		        depthWise++;
+		    }
+		    
+			//Deactivate rows beyond the new (smaller) cache height
+		    if(update && depthWise < m_sprites.Count)
+		    {
+		        for(int i = depthWise; i < m_sprites.Count; i++)
+		        {
+		            List<LayerSprites> depthList = m_sprites[i];
+		            
+		            for(int j = 0; j < depthList.Count; j++)
+		            {
+		                depthList[j].active = false;
+		            }
+		        }
+		    }
+
+		    float spriteIterationY = (float)lowerLeftY;
+		    // Cells are indexed by map coordinate modulo the view size, so a tile keeps the same
+		    // cell while scrolling. Mathf.Repeat keeps negative coordinates in range.
+		    QuareVia.Int2 spritePos = new QuareVia.Int2((int)Mathf.Repeat((float)lowerLeftY, (float)m_viewSize.y),
+		                        0);
+
+		    Vector3 worldTransform = Vector3.zero;
+		    for(int yy = lowerLeftY; yy < upperRightY; ++yy)
+		    {
+		        float spriteIterationX = (float)lowerLeftX;
+		        spritePos.x = (int)Mathf.Repeat((float)lowerLeftX, (float)m_viewSize.x);
+		        
+		        for(int xx= lowerLeftX; xx < upperRightX; ++xx)
+		        {            
+		            LayerSprites sprite = m_sprites[spritePos.y][spritePos.x];
+		            spritePos.x = ( ++spritePos.x == m_viewSize.x ) ? 0 : spritePos.x;
+		            
+		            worldTransform.x = spriteIterationX;
+		            worldTransform.y = spriteIterationY;
+		            sprite.position = worldTransform;
+		            
+		            spriteIterationX++;
+		        }
+
+				spriteIterationY++;
+
+		        spritePos.y = ( ++spritePos.y == m_viewSize.y ) ? 0 : spritePos.y;
+		    }
+
+			m_layer.container.position = new Vector3(m_layer.offset.x, 
+					m_layer.offset.y, 
+					m_layer.container.position.z);
+		    
+			// The visible range is clamped to the map, inclusive at both ends.
+			pLowerLeft = new QuareVia.Int2(Mathf.Max(lowerLeftX, 0), Mathf.Max(lowerLeftY, 0));
+		    pUpperRight = new QuareVia.Int2(
+				Mathf.Min(upperRightX - 1, mapSizeX - 1), 
+				Mathf.Min(upperRightY - 1, mapSizeY - 1));
+
+		    m_camPosCache = camPosCache;
+		    cam.camTransform.position = cachePos;
+			
+			return resize;
+        } //void CacheSprites()
+        
+		/// <summary>
+		/// A zoom or depth change rebuilds the cache first. Then only the rows and columns newly
+		/// entering the cached window are redrawn.
+		/// </summary>
+		public void MoveCamera(Vector3 translation)
+        {
+            //If the camera zoom changed then update the cache
+			//Note - m_lastCameraSize/Z are updated here
+            float newCameraZ = cam.camTransform.position.z;
+            float newCameraSize = cam.cam.orthographicSize;
+            if(newCameraZ != m_lastCameraZ || newCameraSize!= m_lastCameraSize)
+            {
+                m_lastCameraZ = newCameraZ;
+                m_lastCameraSize = newCameraSize;
+                
+                if( CacheSprites(true, false) )
+                    RefreshSprites();
+            }
+
+			//CacheSprites moves the camera by the layer offset, so do the same
+			//(temporarily) when measuring the new lower left position
+            Vector3 camPosCache = cam.camTransform.position;
+            cam.camTransform.position -= m_layer.offset;
+
+			Vector3 lowerLeft = cam.cam.ScreenToWorldPoint(new Vector3(Screen.width * cam.cam.rect.x, 
+					Screen.height * cam.cam.rect.y, -cam.camTransform.position.z));
+
+			int newLowerLeftX = (int)Mathf.Round(lowerLeft.x - 1f) - cam.addBorder;
+			int newLowerLeftY = (int)Mathf.Round(lowerLeft.y - 1f) - cam.addBorder;
+
+            cam.camTransform.position = camPosCache;
+            
+            //Nothing to do if the cache position hasn't changed
+            if(newLowerLeftX == m_lastCamPos.x && newLowerLeftY == m_lastCamPos.y)    
+                return;
+    
+            int mapSizeX = (int)m_layer.mapSize.x;
+            int mapSizeY = (int)m_layer.mapSize.y;
+    
+            pLowerLeft.x = Mathf.Max(newLowerLeftX, 0);
+            pLowerLeft.y = Mathf.Max(newLowerLeftY, 0);
+
+            pUpperRight.x = Mathf.Min(newLowerLeftX + m_viewSize.x - 1, mapSizeX - 1);
+            pUpperRight.y = Mathf.Min(newLowerLeftY + m_viewSize.y - 1, mapSizeY - 1);
+    
+            int topY = newLowerLeftY + m_viewSize.y;
+            int topX = newLowerLeftX + m_viewSize.x;
+    
+            int oldTopY = m_lastCamPos.y + m_viewSize.y;
+            int oldTopX = m_lastCamPos.x + m_viewSize.x;
+
+			//Update only the sprites that came onto the screen
+            Vector3 worldTransform = Vector3.zero;
+            worldTransform.y = (float)newLowerLeftY;
+            
+            // The inclusive bounds and the <= checks on old edges mean the edge rows and columns
+            // are redrawn as well. They count as new.
+            for(int yy = newLowerLeftY; yy <= topY; ++yy)
+            {
+                //Is this a row of sprites that was already on screen
+                bool yIsValid = (yy <= m_lastCamPos.y || yy >= oldTopY) ? false : true;
+                
+                worldTransform.x = (float)newLowerLeftX;
+        
+                for(int xx = newLowerLeftX; xx <= topX; ++xx)
+                {
+                    bool xIsValid = (xx <= m_lastCamPos.x || xx >= oldTopX) ? false : true;
+        
+                    // Cells outside the map are not touched, but the x position still advances.
+                    if( xx < 0 || xx >= mapSizeX || yy < 0 || yy >= mapSizeY )
+                    {
+                        worldTransform.x = worldTransform.x + 1;
+                        continue;
+                    }
+        
+                    if(xIsValid && yIsValid) 
+                    { 
+                        worldTransform.x = worldTransform.x + 1; 
+                        continue;
+                    }
+                    
+                    // The index uses plain %, which assumes non-negative coordinates. The bounds
+                    // check above guarantees that here.
+                    LayerSprites sprite = m_sprites[yy % m_viewSize.y][xx % m_viewSize.x];
+            
+                    UpdateTileObject(xx, yy, sprite);
+                    
+                    sprite.position = worldTransform;
+            
+                    worldTransform.x = worldTransform.x + 1;
+                }
+        
+                worldTransform.y = worldTransform.y + 1;
+            }
+    
+            m_lastCamPos.x = newLowerLeftX;
+            m_lastCamPos.y = newLowerLeftY;
+        } //void MoveCamera()
+
+		//Redraws every sprite in the visible range
+        public void RefreshSprites()
+        {
+            int topY = pUpperRight.y;
+            int topX = pUpperRight.x;
+            
+            for(int yy = pLowerLeft.y; yy <= topY; ++yy)
+            {
+                for(int xx = pLowerLeft.x; xx <= topX; ++xx)
+                {
+                    LayerSprites sprite = m_sprites[yy % m_viewSize.y][xx % m_viewSize.x];
+
+                    UpdateTileObject(xx, yy, sprite);
+                }
+            }
+        }
+        
+		public void SetScale(Vector3 scale)
+		{
+			for(var depthWise = 0;depthWise < m_sprites.Count; depthWise++)
+			{
+				for(var listWise = 0;listWise < m_sprites[depthWise].Count; listWise++)
+				{
+					var sprite = m_sprites[depthWise][listWise];
+					sprite.scale = scale;
+				}
+			}
+		}
+
+		//Called from the level data when it has a change in a single tile
+		public void SetSprite(int x, int y, int depth, uint tile, float rotation)
+		{
+			//Get the bounded cache tile placeholder
+            Int2 spritePos;
+            if(GetSpritePos(x, y, out spritePos))
+			{
+				LayerSprites sprites = m_sprites[spritePos.y][spritePos.x];
+
+				LayerTile tileInfo = m_layer.GetTile(tile);
+				
+				if(tileInfo != null && tileInfo.sprite != null)
+				{
+					sprites.SetSprite(depth, tileInfo.sprite, rotation, tileInfo.opaque);
+				}
+				else
+				{
+					sprites.SetSprite(depth, null, 0, false);	
+				}
+			}
+		}
+
+		//Called from the level data when it has a change in a single tile
+		public void SetOverlay(int x, int y, uint tile, float rotation, Color color)
+		{
+			//Get the bounded cache tile placeholder
+            Int2 spritePos;
+            if(GetSpritePos(x, y, out spritePos))
+			{
+				LayerSprites sprites = m_sprites[spritePos.y][spritePos.x];
+
+				LayerTile tileInfo = m_layer.GetTile(tile);
+				
+				if(tileInfo != null && tileInfo.sprite != null)
+				{
+					sprites.SetOverlay(tileInfo.sprite, rotation, tileInfo.opaque, color);
+				}
+				else
+				{
+					sprites.SetOverlay(null, 0, false, Color.clear);	
+				}
+			}
+		}
+
+		public void AnimateTiles()
+		{
+		}
+
+		// UpdateTileObject
+		void UpdateTileObject(int x, int y, LayerSprites sprites)
+		{
+			m_layer.GetCells(x, y, ref m_getCache);
+
+			//Iterate through the depths and update sprites at each level
+			for(int depthWise = 0; depthWise < m_layer.mapDepth; depthWise++)
+			{
+				Sprite sprite = null;
+				LayerTile tileInfo = m_layer.GetTile(m_getCache[depthWise].tile);
+
+                if(tileInfo != null)
+				{
+					//If the tile is animated then use the current animation frame's tile,
+					//falling back to the tile's own sprite on a missing frame tile
+					var animData = m_layer.GetAnim(m_getCache[depthWise].tile);
+					if(animData != null)
+					{
+						var animTileInfo = m_layer.GetTile(animData.tileInfoArray[animData.frame]);
+						sprite = (animTileInfo != null) ? animTileInfo.sprite : tileInfo.sprite;
+					}
+					else
+					{
+						sprite = tileInfo.sprite;
+					}
+				}
+	            
+	            if(sprite != null)
+				{
+					sprites.SetSprite(depthWise, sprite, m_getCache[depthWise].rotation, tileInfo.opaque);
+				}
+				else
+				{
+					sprites.SetSprite(depthWise, null, 0, false);
+				}
+		    }
+		}
+
+		//Test a map position against the visible cache area
+		private bool GetSpritePos(int x, int y, out Int2 spritePos)
+		{
+			if(x >= pLowerLeft.x && x <= pUpperRight.x &&
+				y >= pLowerLeft.y && y <= pUpperRight.y)
+			{
+				spritePos.x = x % m_viewSize.x;
+				spritePos.y = y % m_viewSize.y;
+
+				return true;
+			}
+
+			//Get a default null
+			spritePos.x = spritePos.y = 0;
+			return false;
+		}
+
+    } //class LayerCamera
+} //namespace SpriteTile
+
+namespace SpriteTile
+{
+    //Represents the item at a specific layer with position...
+    public struct MapItem
+    {
+        /// <summary>
+        /// The low 11 bits hold rotation in fifths of a degree. 359.8 degrees times 5 gives 1799,
+        /// which fits under 2047. The high 5 bits are kept untouched.
+        /// </summary>
+        const ushort ROTATIONBITS      = 2047;//0x07FF;
+        const ushort ROTATIONBITSINVERSE = 63488;//0xF800;
+
+		public short tile;
+        public ushort info;
+
+        public void Set(short tile, float rotation)
+        {
+            this.tile = tile;
+            
+            SetRotation(rotation);
+        }
+        
+        public float GetRotation()
+        {
+            return ( info & ROTATIONBITS ) / 5.0f;
+        }
+        
+        public void SetRotation(float rotation)
+        {
+			//Clear rotation bits, set rotation in properly scaled to clear bits
+			info &= ROTATIONBITSINVERSE;
+			// The angle is wrapped into 0 to 360 and truncated to a fifth of a degree. Example:
+			// -90 becomes 270, stored as 1350.
+			info |= (ushort)(Mathf.Repeat(rotation, 360.0f) * 5.0f);
+        }
+
+    } //struct MapItem
+
+    //Used for saving and loading state of map, or network transmission of map data
+    public struct MapElement
+    {
+        public Int2 position;
+        public MapItem item;
+        
+        public MapElement(Int2 position, ref MapItem item)
+        {
+            this.position = position;
+            this.item = item;
+        }
+    } //struct MapElement
+
+} //namespace SpriteTile
