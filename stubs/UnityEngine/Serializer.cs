@@ -15,6 +15,8 @@ namespace UnityEngine
 	{
 		private const string TYPE_KEY = "$type";
 		private const string ACTIVE_KEY = "$active";
+		private const string NAME_KEY = "$name";
+		private const string PARENT_KEY = "$parent";
 
 		private static readonly Dictionary<string, Object> s_assets = new Dictionary<string, Object>();
 		private static readonly Dictionary<string, Object> s_placeholders = new Dictionary<string, Object>();
@@ -118,10 +120,14 @@ namespace UnityEngine
 			{
 				Type type = TypeOf(entry, fallback);
 				components.Add(type == typeof(GameObject) || typeof(Transform).IsAssignableFrom(type) ? gameObject.transform : gameObject.AddComponent(type));
-				JsonElement active;
-				if (entry.TryGetProperty(ACTIVE_KEY, out active))
+				JsonElement value;
+				if (entry.TryGetProperty(ACTIVE_KEY, out value))
 				{
-					gameObject.m_activeSelf = active.GetBoolean();
+					gameObject.m_activeSelf = value.GetBoolean();
+				}
+				if (entry.TryGetProperty(NAME_KEY, out value))
+				{
+					gameObject.name = value.GetString();
 				}
 			}
 			for (int i = 0; i < entries.Count; i++)
@@ -136,7 +142,18 @@ namespace UnityEngine
 		/// field left out is linked to a new child object named after the field.</summary>
 		private static void Fill(object target, JsonElement json, GameObject owner, int depth)
 		{
-			foreach (FieldInfo field in Fields(target.GetType()))
+			List<FieldInfo> fields = Fields(target.GetType());
+			if (json.ValueKind == JsonValueKind.Object)
+			{
+				foreach (JsonProperty property in json.EnumerateObject())
+				{
+					if (!property.Name.StartsWith("$") && fields.Find(f => f.Name == property.Name) == null)
+					{
+						Debug.LogWarning("Serialized field unknown: " + target.GetType().Name + "." + property.Name);
+					}
+				}
+			}
+			foreach (FieldInfo field in fields)
 			{
 				JsonElement value;
 				if (json.ValueKind == JsonValueKind.Object && json.TryGetProperty(field.Name, out value))
@@ -273,7 +290,13 @@ namespace UnityEngine
 				}
 				else
 				{
-					gameObject = BuildObject(fieldName, json, owner != null ? owner.transform : null, owner == null || owner.m_asset, type);
+					Transform parent = owner != null ? owner.transform : null;
+					JsonElement under;
+					if (parent != null && json.ValueKind == JsonValueKind.Object && json.TryGetProperty(PARENT_KEY, out under))
+					{
+						parent = Find(owner.root.transform, under.GetString()) ?? parent;
+					}
+					gameObject = BuildObject(fieldName, json, parent, owner == null || owner.m_asset, type);
 				}
 				return type == typeof(GameObject) ? (object)gameObject : gameObject.GetComponent(type);
 			}
@@ -294,6 +317,24 @@ namespace UnityEngine
 			object instance = Create(TypeOf(json, type));
 			Fill(instance, json, owner, depth + 1);
 			return instance;
+		}
+
+		/// <summary>The first object of that name in the hierarchy, depth first.</summary>
+		private static Transform Find(Transform transform, string name)
+		{
+			if (transform.name == name)
+			{
+				return transform;
+			}
+			foreach (Transform child in transform.children)
+			{
+				Transform found = Find(child, name);
+				if (found != null)
+				{
+					return found;
+				}
+			}
+			return null;
 		}
 
 		/// <summary>A blank sprite, texture or material of that name, the same one for the same name.</summary>

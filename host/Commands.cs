@@ -1,0 +1,163 @@
+// The host's commands, shared with the tests so that they drive the game the way the start does.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Host
+{
+	public static class Commands
+	{
+		/// <summary>Runs one command line; false if it could not be run (the reason is printed).</summary>
+		public static bool Run(string line)
+		{
+			List<string> words = Split(line);
+			if (words.Count == 0)
+			{
+				return false;
+			}
+			if (words[0] == "wait" && words.Count == 2)
+			{
+				Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
+				return true;
+			}
+			if (words[0] == "show" && words.Count == 1)
+			{
+				Console.Write(Show());
+				return true;
+			}
+			return Call(words[0], words.GetRange(1, words.Count - 1));
+		}
+
+		/// <summary>Runs frames for that many seconds of game time, or until the game quits.</summary>
+		public static void Wait(float seconds)
+		{
+			int frames = (int)Math.Round(seconds / Time.FRAME);
+			for (int i = 0; i < frames && !Engine.quitRequested; i++)
+			{
+				Engine.RunFrame();
+			}
+		}
+
+		/// <summary>The loaded scene's name and the text of every active Text and InputField.</summary>
+		public static string Show()
+		{
+			StringBuilder text = new StringBuilder("Scene: " + Application.loadedLevelName + "\n");
+			foreach (Component component in Engine.FindAll<Component>())
+			{
+				string shown = component is Text ? ((Text)component).text : (component is InputField ? ((InputField)component).text : null);
+				if (!string.IsNullOrEmpty(shown))
+				{
+					text.Append("  " + component.name + ": " + shown.Replace("\n", "\\n") + "\n");
+				}
+			}
+			return text.ToString();
+		}
+
+		/// <summary>Calls the public method on the first active component that has it with that many
+		/// arguments (event data takes none: it is null).</summary>
+		public static bool Call(string target, List<string> args)
+		{
+			int dot = target.LastIndexOf('.');
+			string owner = dot > 0 ? target.Substring(0, dot) : null;
+			string methodName = target.Substring(dot + 1);
+			foreach (MonoBehaviour behaviour in Engine.FindAll<MonoBehaviour>())
+			{
+				if (owner != null && owner != behaviour.name && owner != behaviour.GetType().Name)
+				{
+					continue;
+				}
+				foreach (MethodInfo method in behaviour.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+				{
+					ParameterInfo[] parameters = method.GetParameters();
+					if (method.Name == methodName && Count(parameters) == args.Count)
+					{
+						try
+						{
+							object result = method.Invoke(behaviour, Parse(parameters, args));
+							if (method.ReturnType != typeof(void))
+							{
+								Console.WriteLine("= " + result);
+							}
+						}
+						catch (TargetInvocationException e)
+						{
+							// As the engine's event system does: the exception is logged and the game goes on.
+							Debug.LogException(e.InnerException);
+						}
+						return true;
+					}
+				}
+			}
+			Console.WriteLine("No active component has a public method " + target + " taking " + args.Count + " argument(s)");
+			return false;
+		}
+
+		private static int Count(ParameterInfo[] parameters)
+		{
+			int count = 0;
+			foreach (ParameterInfo parameter in parameters)
+			{
+				if (!typeof(BaseEventData).IsAssignableFrom(parameter.ParameterType))
+				{
+					count++;
+				}
+			}
+			return count;
+		}
+
+		private static object[] Parse(ParameterInfo[] parameters, List<string> args)
+		{
+			object[] values = new object[parameters.Length];
+			int next = 0;
+			for (int i = 0; i < parameters.Length; i++)
+			{
+				Type type = parameters[i].ParameterType;
+				if (typeof(BaseEventData).IsAssignableFrom(type))
+				{
+					continue;
+				}
+				string arg = args[next++];
+				values[i] = type == typeof(string) ? arg : (type.IsEnum ? Enum.Parse(type, arg) : Convert.ChangeType(arg, type, CultureInfo.InvariantCulture));
+			}
+			return values;
+		}
+
+		/// <summary>Words split at spaces; "double quotes" keep spaces inside a word.</summary>
+		private static List<string> Split(string line)
+		{
+			List<string> words = new List<string>();
+			StringBuilder word = null;
+			bool quoted = false;
+			foreach (char c in line.Trim())
+			{
+				if (c == '"')
+				{
+					quoted = !quoted;
+					word = word ?? new StringBuilder();
+				}
+				else if (c == ' ' && !quoted)
+				{
+					if (word != null)
+					{
+						words.Add(word.ToString());
+					}
+					word = null;
+				}
+				else
+				{
+					word = (word ?? new StringBuilder()).Append(c);
+				}
+			}
+			if (word != null)
+			{
+				words.Add(word.ToString());
+			}
+			return words;
+		}
+	}
+}
