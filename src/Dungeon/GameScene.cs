@@ -407,6 +407,7 @@ namespace Dungeon
 
                     return;
                 }
+                InterfaceStack.TutorialActorUpdate(m_activePlayer);
                 // Get campaign save
                 bool campaignSave = false;
                 // Until the academy save is complete the player always gets at least the academy

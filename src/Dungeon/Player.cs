@@ -10,7 +10,7 @@ namespace Dungeon
     /**
         The Player class is the implementation for the entity controlled by players.
      */
-    public class Player : Character
+    public class Player : Character, TutorialActor
     {
         /** The maximum level that can be achieved. */
         public const int PLAYER_LEVEL_MAX = 10;

@@ -1,0 +1,11 @@
+namespace QuareVia
+{
+	/// <summary>
+	/// Show or hide, as an argument that reads better than a bool.
+	/// </summary>
+	public enum BoolVisible
+	{
+		SHOW,
+		HIDE
+	}
+}
