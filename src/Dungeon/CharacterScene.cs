@@ -273,7 +273,7 @@ namespace Dungeon {
             {
                 VocationData vocation = GetVocation();
 
-                PlayerControlSave controlSave = Master.instance.GetVocationSave(vocation);
+                GameSave controlSave = Master.instance.GetVocationSave(vocation);
                 if (controlSave != null)
                 {
                     // Overwrite prompt
@@ -342,7 +342,7 @@ namespace Dungeon {
                 {
                     VocationData vocation = GetVocation();
 
-                    PlayerControlSave controlSave = Master.instance.GetVocationSave(vocation);
+                    GameSave controlSave = Master.instance.GetVocationSave(vocation);
                     if (controlSave != null)
                     {
                         // Overwrite prompt

@@ -999,7 +999,7 @@ namespace Dungeon
                     TutorialDataModel.StartTutorial(m_pickupScrollTutorial, CheckTargetTutorials);
                 }
                 // Else if player is right handed
-                else if (m_activePlayer.hand == EquipCompare.Hand.RIGHT)
+                else if (m_activePlayer.hand == BipedModel.Hand.RIGHT)
                 {
                     // If weapon and tutorial not done
                     if ((drop.plunder is Primary) && !TutorialSave.CheckCompleted(m_pickupPrimaryRightTutorial))

@@ -129,8 +129,8 @@ namespace Dungeon
 		{
 			if (s_monsterContainer == null)
 			{
-				s_monsterContainer = ContainerCache.ContainerPool.TakeFrom("Monsters");
-				s_monsterContainer.Set(Vector3.zero, Vector3.zero, Vector3.one);
+				s_monsterContainer = ContainerCache.ContainerPool.TakeFrom("Monsters", null);
+				s_monsterContainer.Set(Vector3.zero, Vector3.zero, Vector3.one, BoolActive.ACTIVE);
 			}
 
 			s_locations.Add(location);
@@ -235,7 +235,7 @@ namespace Dungeon
 			if (m_animationModel != null)
 			{
 				// The model is destroyed here before base.Release.
-				DestroyImmediate(m_animationModel.gameObject);
+				UnityEngine.Object.DestroyImmediate(m_animationModel.gameObject);
 				m_animationModel = null;
 			}
 			DisableTarget();

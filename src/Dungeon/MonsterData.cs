@@ -352,7 +352,7 @@ namespace Dungeon
 
 		public void AppendStores(List<ScriptableObject> stores)
 		{
-			var scarcity = m_scarce ? LevelPlunder.Include.SCARCE_STUFF : LevelPlunder.Include.ANY_STUFF;
+			var scarcity = m_scarce ? LevelPlunder.Include.SCARCE : LevelPlunder.Include.COMMON;
 
 			// The chance gives whole draws plus a fractional chance of one more. Example: 2.3
 			// gives two sure draws, then one more draw with chance 0.3. A zero or negative chance

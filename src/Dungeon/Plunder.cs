@@ -237,7 +237,7 @@ namespace Dungeon
         //---------------------------------------------------------------------
         // CLASS METHODS
         //---------------------------------------------------------------------
-        public string GetDisplayName(BoostData boost)
+        public string GetDisplayName(BoostData boost = null)
         {
             if (boost == null)
             {

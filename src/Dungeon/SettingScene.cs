@@ -239,7 +239,7 @@ namespace Dungeon
 		/// Saves only; the delay is not used here. Returns false when the key has no pref name,
 		/// which lets callers skip the fade.
 		/// </summary>
-		public static bool SetVolume(Volume key, float volume, float delay)
+		public static bool SetVolume(Volume key, float volume, float delay = 0f)
         {
             string prefKey = GetVolumeKey(key);
 
@@ -258,7 +258,7 @@ namespace Dungeon
             return false;
         }
 
-		public static void SetVolumeAndFade(Volume key, float volume, float delay)
+		public static void SetVolumeAndFade(Volume key, float volume, float delay = 0f)
         {
             if (SetVolume(key, volume, delay))
 				FadeVolume(key, volume, delay);

@@ -68,7 +68,7 @@ namespace Dungeon
         private List<SlotValueModel> m_values = null;
 
         private Player m_player = null;
-        private SlotData.Kind m_slot = SlotData.Kind.NA;
+        private SlotData.Kind m_slot = SlotData.Kind.NONE;
         private SlotInterface m_slotObj = null;
         private SelectHandler m_onSelect = null;
 

@@ -61,7 +61,7 @@ namespace Dungeon
             // The right and left boxes are fixed on screen, so handedness decides what they show.
             // A right-handed player sees COMBAT and PRIMARY on the right; a left-handed one sees
             // them on the left, with AIM and OFF_HAND opposite.
-            if (m_player.hand == Player.Hand.RIGHT)
+            if (m_player.hand == BipedModel.Hand.RIGHT)
             {
                 InitializeTrait(TraitInfo.Kind.COMBAT, m_rightTrait);
                 InitializeTrait(TraitInfo.Kind.AIM, m_leftTrait);

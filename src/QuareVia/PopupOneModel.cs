@@ -25,7 +25,7 @@ namespace QuareVia
 
 		private Close m_optionOneClose;
 
-		public void Initialize(string heading, string details, PopupHandler handler, Color color, string text, Close close, PopupHandler exitHandler, Close exitClose)
+		public void Initialize(string heading, string details, PopupHandler handler, Color color, string text, Close close, PopupHandler exitHandler, Close exitClose = Close.YES)
 		{
 			InitializeHeading(heading, exitHandler, exitClose);
 			InitializeOne(details, handler, color, text, close);
