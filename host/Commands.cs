@@ -1,10 +1,13 @@
 // The host's commands, shared with the tests so that they drive the game the way the start does.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -12,6 +15,27 @@ namespace Host
 {
 	public static class Commands
 	{
+		/// <summary>Set by the start: frames keep to the clock, 60 a second, so that the game's waits on the
+		/// clock take as long as its frames. The tests run frames at once.</summary>
+		public static bool realTime;
+
+		private static readonly Stopwatch s_clock = Stopwatch.StartNew();
+		private static double s_nextFrame;
+
+		public static void Frame()
+		{
+			if (realTime)
+			{
+				double wait = s_nextFrame - s_clock.Elapsed.TotalSeconds;
+				if (wait > 0)
+				{
+					Thread.Sleep(TimeSpan.FromSeconds(wait));
+				}
+				s_nextFrame = Math.Max(s_nextFrame, s_clock.Elapsed.TotalSeconds) + Time.FRAME;
+			}
+			Engine.RunFrame();
+		}
+
 		/// <summary>Runs one command line; false if it could not be run (the reason is printed).</summary>
 		public static bool Run(string line)
 		{
@@ -39,7 +63,7 @@ namespace Host
 			int frames = (int)Math.Round(seconds / Time.FRAME);
 			for (int i = 0; i < frames && !Engine.quitRequested; i++)
 			{
-				Engine.RunFrame();
+				Frame();
 			}
 		}
 

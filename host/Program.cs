@@ -16,8 +16,9 @@ namespace Host
 
 		public static int Main(string[] args)
 		{
+			Commands.realTime = true;
 			Engine.LoadFirstScene(FIRST_SCENE);
-			Engine.RunFrame();
+			Commands.Frame();
 			string line;
 			while (!Engine.quitRequested && (line = Console.ReadLine()) != null)
 			{
@@ -27,7 +28,7 @@ namespace Host
 				}
 				Console.WriteLine("> " + line.Trim());
 				Commands.Run(line);
-				Engine.RunFrame();
+				Commands.Frame();
 			}
 			Console.WriteLine(Engine.quitRequested ? "Quit" : "End of input");
 			return 0;

@@ -308,10 +308,14 @@ namespace UnityEngine
 			}
 			foreach (Component component in new List<Component>(m_components))
 			{
-				component.DestroyNow();
+				if (component != m_transform)
+				{
+					component.DestroyNow();
+				}
 			}
 			m_transform.SetParent(null);
 			Engine.RemoveRoot(this);
+			m_transform.m_destroyed = true;
 			m_destroyed = true;
 		}
 	}

@@ -462,7 +462,7 @@ namespace UnityEngine
 				{
 					foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
-						if ((field.IsPublic || field.IsDefined(typeof(SerializeField), false)) && !field.IsInitOnly && !field.IsNotSerialized && Serializable(field.FieldType))
+						if ((field.IsPublic || field.IsDefined(typeof(SerializeField), false)) && !field.IsInitOnly && Serializable(field.FieldType))
 						{
 							fields.Add(field);
 						}
@@ -503,14 +503,7 @@ namespace UnityEngine
 			Type type;
 			if (!s_types.TryGetValue(typeName, out type))
 			{
-				foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-				{
-					type = assembly.GetType(typeName);
-					if (type != null)
-					{
-						break;
-					}
-				}
+				type = FindType(typeName) ?? (LoadReferences() ? FindType(typeName) : null);
 				if (type == null)
 				{
 					throw new InvalidDataException("Unknown type " + typeName);
@@ -518,6 +511,46 @@ namespace UnityEngine
 				s_types[typeName] = type;
 			}
 			return type;
+		}
+
+		private static Type FindType(string typeName)
+		{
+			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type type = assembly.GetType(typeName);
+				if (type != null)
+				{
+					return type;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>Loads the program's assemblies that are not loaded yet, so that the game's types can be
+		/// found before any of its code has run.</summary>
+		private static bool LoadReferences()
+		{
+			HashSet<string> loaded = new HashSet<string>();
+			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				loaded.Add(assembly.GetName().Name);
+			}
+			bool added = false;
+			foreach (string file in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+			{
+				if (!loaded.Contains(Path.GetFileNameWithoutExtension(file)))
+				{
+					try
+					{
+						Assembly.LoadFrom(file);
+						added = true;
+					}
+					catch (BadImageFormatException)
+					{
+					}
+				}
+			}
+			return added;
 		}
 
 		/// <summary>A new instance through its parameterless constructor, or a blank one where it has none.</summary>
