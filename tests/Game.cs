@@ -2,9 +2,11 @@
 // each test, the shipped scenes and data, frames until a state is reached, and handlers called as the
 // host calls them.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -43,26 +45,39 @@ namespace Dungeon.Tests
 			}
 		}
 
-		/// <summary>Static fields back to their first values, as in a new process.</summary>
+		private static List<KeyValuePair<FieldInfo, object>> s_firstStatics;
+
+		/// <summary>Static fields back to their first values, as in a new process: the values are read
+		/// once, before any test has run the game; an empty collection is replaced by a new empty one.</summary>
 		private static void ResetStatics(Assembly assembly)
 		{
-			foreach (Type type in assembly.GetTypes())
+			if (s_firstStatics == null)
 			{
-				if (type.IsGenericTypeDefinition)
+				s_firstStatics = new List<KeyValuePair<FieldInfo, object>>();
+				foreach (Type type in assembly.GetTypes())
 				{
-					continue;
-				}
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					if (!field.IsLiteral && !field.IsInitOnly)
+					if (type.IsGenericTypeDefinition)
 					{
-						field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+						continue;
+					}
+					RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+					foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						if (!field.IsLiteral && !field.IsInitOnly)
+						{
+							s_firstStatics.Add(new KeyValuePair<FieldInfo, object>(field, field.GetValue(null)));
+						}
 					}
 				}
-				if (type.TypeInitializer != null)
+			}
+			foreach (KeyValuePair<FieldInfo, object> first in s_firstStatics)
+			{
+				object value = first.Value;
+				if (value is ICollection && !(value is Array) && ((ICollection)value).Count == 0)
 				{
-					type.TypeInitializer.Invoke(null, null);
+					value = Activator.CreateInstance(value.GetType());
 				}
+				first.Key.SetValue(null, value);
 			}
 		}
 
