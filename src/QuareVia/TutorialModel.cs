@@ -105,6 +105,7 @@ namespace QuareVia
 						Debug.LogWarning("TutorialModel interrupting tutorial: " + m_tutorial.name);
 						m_tutorial.Interrupt();
 					}
+					m_tutorialPopup.gameObject.SetActive(false);
 					m_tutorial = null;
 				}
 				m_tutorial = tutorial;
