@@ -28,6 +28,12 @@ namespace Dungeon.Tests
 			Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", this.saveFolder);
 			Engine.Reset();
 			ResetStatics(typeof(Master).Assembly);
+			// The audio stand-in's volumes, playlists and sounds, emptied as in a new process.
+			foreach (FieldInfo field in typeof(DarkTonic.MasterAudio.MasterAudio).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			{
+				(field.GetValue(null) as IDictionary)?.Clear();
+				(field.GetValue(null) as IList)?.Clear();
+			}
 			Application.logMessageReceived += Logged;
 		}
 
