@@ -83,12 +83,20 @@ namespace Host
 		}
 
 		/// <summary>Calls the public method on the first active component that has it with that many
-		/// arguments (event data takes none: it is null).</summary>
+		/// arguments (event data takes none: it is null); Target[N] takes the Nth such one, from 0,
+		/// as for the rows a list makes from one prefab.</summary>
 		public static bool Call(string target, List<string> args)
 		{
 			int dot = target.LastIndexOf('.');
 			string owner = dot > 0 ? target.Substring(0, dot) : null;
 			string methodName = target.Substring(dot + 1);
+			int skip = 0;
+			int bracket = owner != null && owner.EndsWith("]") ? owner.LastIndexOf('[') : -1;
+			if (bracket > 0)
+			{
+				skip = int.Parse(owner.Substring(bracket + 1, owner.Length - bracket - 2), CultureInfo.InvariantCulture);
+				owner = owner.Substring(0, bracket);
+			}
 			foreach (MonoBehaviour behaviour in Engine.FindAll<MonoBehaviour>())
 			{
 				if (owner != null && owner != behaviour.name && owner != behaviour.GetType().Name)
@@ -100,6 +108,10 @@ namespace Host
 					ParameterInfo[] parameters = method.GetParameters();
 					if (method.Name == methodName && Count(parameters) == args.Count)
 					{
+						if (skip-- > 0)
+						{
+							break;
+						}
 						try
 						{
 							object result = method.Invoke(behaviour, Parse(parameters, args));

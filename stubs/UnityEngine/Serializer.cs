@@ -17,6 +17,7 @@ namespace UnityEngine
 		private const string ACTIVE_KEY = "$active";
 		private const string NAME_KEY = "$name";
 		private const string PARENT_KEY = "$parent";
+		private const string SELF_VALUE = "$self";
 
 		private static readonly Dictionary<string, Object> s_assets = new Dictionary<string, Object>();
 		private static readonly Dictionary<string, Object> s_placeholders = new Dictionary<string, Object>();
@@ -281,7 +282,7 @@ namespace UnityEngine
 				GameObject gameObject;
 				if (json.ValueKind == JsonValueKind.String)
 				{
-					gameObject = LoadAsset(json.GetString()) as GameObject;
+					gameObject = json.GetString() == SELF_VALUE && owner != null ? owner : LoadAsset(json.GetString()) as GameObject;
 					if (gameObject == null)
 					{
 						Debug.LogError("Prefab missing: " + json.GetString());
