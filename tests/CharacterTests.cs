@@ -51,7 +51,7 @@ namespace Dungeon.Tests
 			Assert.Contains("name=\"Ada\" lineage=\"Human\" sex=\"FEMALE\" hand=\"LEFT\" vocation=\"Wizard\" experience=\"0\"", save);
 			Assert.Contains("variant=\"Staff\"", save);
 			Assert.Contains("variant=\"FireScroll\"", save);
-			Assert.Contains("m_playerName: Ada", game.Show());
+			Assert.Contains("Player: Ada", game.Show());
 			Assert.Empty(game.errors);
 		}
 

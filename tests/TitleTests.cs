@@ -31,7 +31,7 @@ namespace Dungeon.Tests
 			game.Do("ButtonPlayFighter");
 			game.RunUntilScene("AcademyMap");
 			Assert.Equal("Hobart", Master.instance.gameSave.player.playerName);
-			Assert.Contains("m_playerName: Hobart", game.Show());
+			Assert.Contains("Player: Hobart", game.Show());
 			Assert.Empty(game.errors);
 		}
 
