@@ -288,8 +288,8 @@ namespace SpriteTile
 		    float spriteIterationY = (float)lowerLeftY;
 		    // Cells are indexed by map coordinate modulo the view size, so a tile keeps the same
 		    // cell while scrolling. Mathf.Repeat keeps negative coordinates in range.
-		    QuareVia.Int2 spritePos = new QuareVia.Int2((int)Mathf.Repeat((float)lowerLeftY, (float)m_viewSize.y),
-		                        0);
+		    QuareVia.Int2 spritePos = new QuareVia.Int2(0,
+		                        (int)Mathf.Repeat((float)lowerLeftY, (float)m_viewSize.y));
 
 		    Vector3 worldTransform = Vector3.zero;
 		    for(int yy = lowerLeftY; yy < upperRightY; ++yy)
