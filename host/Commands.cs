@@ -83,13 +83,15 @@ namespace Host
 		}
 
 		/// <summary>Calls the public method on the first active component that has it with that many
-		/// arguments (event data takes none: it is null); Target[N] takes the Nth such one, from 0,
-		/// as for the rows a list makes from one prefab.</summary>
+		/// arguments (event data takes none: it is null); Target[N] takes the Nth such component, from 0.
+		/// Between the target and the method, public properties or fields may lead to another object
+		/// (Target.member.Method); a property or field in the method's place is read. A value is printed.</summary>
 		public static bool Call(string target, List<string> args)
 		{
-			int dot = target.LastIndexOf('.');
-			string owner = dot > 0 ? target.Substring(0, dot) : null;
-			string methodName = target.Substring(dot + 1);
+			List<string> path = new List<string>(target.Split('.'));
+			string methodName = path[path.Count - 1];
+			string owner = path.Count > 1 ? path[0] : null;
+			path = path.GetRange(1, Math.Max(path.Count - 2, 0));
 			int skip = 0;
 			int bracket = owner != null && owner.EndsWith("]") ? owner.LastIndexOf('[') : -1;
 			if (bracket > 0)
@@ -103,34 +105,72 @@ namespace Host
 				{
 					continue;
 				}
-				foreach (MethodInfo method in behaviour.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+				object subject = behaviour;
+				foreach (string member in path)
 				{
-					ParameterInfo[] parameters = method.GetParameters();
-					if (method.Name == methodName && Count(parameters) == args.Count)
+					subject = subject == null ? null : Read(subject, member);
+				}
+				MethodInfo method = subject == null ? null : Find(subject.GetType(), methodName, args.Count);
+				if (method == null && (subject == null || args.Count > 0 || !HasMember(subject.GetType(), methodName)))
+				{
+					continue;
+				}
+				if (skip-- > 0)
+				{
+					continue;
+				}
+				try
+				{
+					if (method == null)
 					{
-						if (skip-- > 0)
+						Console.WriteLine("= " + Read(subject, methodName));
+					}
+					else
+					{
+						object result = method.Invoke(subject, Parse(method.GetParameters(), args));
+						if (method.ReturnType != typeof(void))
 						{
-							break;
+							Console.WriteLine("= " + result);
 						}
-						try
-						{
-							object result = method.Invoke(behaviour, Parse(parameters, args));
-							if (method.ReturnType != typeof(void))
-							{
-								Console.WriteLine("= " + result);
-							}
-						}
-						catch (TargetInvocationException e)
-						{
-							// As the engine's event system does: the exception is logged and the game goes on.
-							Debug.LogException(e.InnerException);
-						}
-						return true;
 					}
 				}
+				catch (TargetInvocationException e)
+				{
+					// As the engine's event system does: the exception is logged and the game goes on.
+					Debug.LogException(e.InnerException);
+				}
+				return true;
 			}
 			Console.WriteLine("No active component has a public method " + target + " taking " + args.Count + " argument(s)");
 			return false;
+		}
+
+		private static MethodInfo Find(Type type, string name, int argCount)
+		{
+			foreach (MethodInfo method in type.GetMethods(BindingFlags.Instance | BindingFlags.Public))
+			{
+				if (method.Name == name && Count(method.GetParameters()) == argCount)
+				{
+					return method;
+				}
+			}
+			return null;
+		}
+
+		private static bool HasMember(Type type, string name)
+		{
+			return type.GetProperty(name, BindingFlags.Instance | BindingFlags.Public) != null || type.GetField(name, BindingFlags.Instance | BindingFlags.Public) != null;
+		}
+
+		private static object Read(object subject, string name)
+		{
+			PropertyInfo property = subject.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public);
+			if (property != null)
+			{
+				return property.GetValue(subject);
+			}
+			FieldInfo field = subject.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public);
+			return field != null ? field.GetValue(subject) : null;
 		}
 
 		private static int Count(ParameterInfo[] parameters)
