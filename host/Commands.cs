@@ -71,9 +71,9 @@ namespace Host
 		public static string Show()
 		{
 			StringBuilder text = new StringBuilder("Scene: " + Application.loadedLevelName + "\n");
-			foreach (Component component in Engine.FindAll<Component>())
+			foreach (Behaviour component in Engine.FindAll<Behaviour>())
 			{
-				string shown = component is Text ? ((Text)component).text : (component is InputField ? ((InputField)component).text : null);
+				string shown = !component.enabled ? null : component is Text ? ((Text)component).text : (component is InputField ? ((InputField)component).text : null);
 				if (!string.IsNullOrEmpty(shown))
 				{
 					text.Append("  " + component.name + ": " + shown.Replace("\n", "\\n") + "\n");
