@@ -67,13 +67,16 @@ namespace Host
 			}
 		}
 
-		/// <summary>The loaded scene's name and the text of every active Text and InputField.</summary>
+		/// <summary>The loaded scene's name and the text of every active Text and InputField, and of every
+		/// TextMesh its renderer draws (the numbers over the map).</summary>
 		public static string Show()
 		{
 			StringBuilder text = new StringBuilder("Scene: " + Application.loadedLevelName + "\n");
-			foreach (Behaviour component in Engine.FindAll<Behaviour>())
+			foreach (Component component in Engine.FindAll<Component>())
 			{
-				string shown = !component.enabled ? null : component is Text ? ((Text)component).text : (component is InputField ? ((InputField)component).text : null);
+				string shown = component is Behaviour && !((Behaviour)component).enabled ? null : component is Text ? ((Text)component).text
+					: component is InputField ? ((InputField)component).text
+					: component is TextMesh && component.GetComponent<Renderer>() != null && component.GetComponent<Renderer>().enabled ? ((TextMesh)component).text : null;
 				if (!string.IsNullOrEmpty(shown))
 				{
 					text.Append("  " + component.name + ": " + shown.Replace("\n", "\\n") + "\n");

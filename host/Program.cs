@@ -4,6 +4,7 @@
 //   Method [args]           call the public method of that name on an active component, as a tap on a
 //   Target.Method [args]    button does (Target: the GameObject's name or the component's class name)
 //   show                    print the loaded scene's name and the text of every active Text and InputField
+//                           and of every drawn TextMesh (hit numbers)
 // At the end of input it quits.
 using System;
 using UnityEngine;
