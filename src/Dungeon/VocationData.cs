@@ -140,13 +140,13 @@ namespace Dungeon
             {
                 Debug.LogError("VocationData level count does not match player maximum + 1: " + m_levels.Count);
             }
-            for (; level < 10 && level < m_levels.Count; level++)
+            for (; level <= 10 && level < m_levels.Count; level++)
             {
                 m_levels[level].TuneAttributes(tune);
                 m_levels[level].AddEquipment(equipment);
                 int nextExperience;
                 int check = GetExperienceFromLevel(level + 1, out nextExperience);
-                if (experience < check)
+                if (level == 10 || experience < check)
                 {
                     break;
                 }
