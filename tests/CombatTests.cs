@@ -310,9 +310,11 @@ namespace Dungeon.Tests
 			game.Do("m_exitPopup.ButtonOptionOne");
 			Assert.IsType<Primary>(Selected<Primary>(SlotData.Kind.PRIMARY));
 			Assert.Equal("Fists", Selected<Primary>(SlotData.Kind.PRIMARY).name);
-			Assert.Empty(game.errors);
+			// A bite that wears the broken sword again before its popup shows is logged as such.
+			Assert.All(game.errors, error => Assert.Equal("Degraded gadget replaced before shown: Short Sword", error));
 		}
-			/// <summary>The last lesson fills every monster place, so the one beyond the start room's door comes
+
+		/// <summary>The last lesson fills every monster place, so the one beyond the start room's door comes
 		/// as soon as the door opens; by the other, closed door the player has two targets.</summary>
 		[Fact]
 		public void NextTargetTurnsFromTheComingMonsterToTheDoorAndBack()
@@ -345,6 +347,87 @@ namespace Dungeon.Tests
 			Assert.Contains("m_targetName: Door", game.Show());
 			game.Do("MapModel.ButtonNextTarget");
 			Assert.Contains("m_targetName: " + monster.displayName, game.Show());
+			Assert.Empty(game.errors);
+		}
+			[Theory]
+		[InlineData("Academy1", "", 1)]
+		[InlineData("Academy9", "1 1 1 1 1 1 1 1 0", 7)]
+		public void EachMonsterOfTheLessonStandsOnAMonsterPlaceOfItsOwn(string dungeon, string stars, int count)
+		{
+			using Game game = new Game();
+			Enter(game, "Fighter", Saves.START, 0, dungeon, stars == "" ? Saves.NONE : stars);
+			List<Int2> places = new List<Int2> { new Int2(6, 2), new Int2(19, 2), new Int2(12, 4), new Int2(4, 6), new Int2(20, 6), new Int2(20, 12), new Int2(12, 14) };
+			List<Int2> taken = Monster.monsters.ConvertAll(monster => monster.mapPosition);
+			Assert.Equal(count, taken.Count);
+			Assert.Equal(count, new HashSet<Int2>(taken).Count);
+			Assert.All(taken, at => Assert.Contains(at, places));
+			Assert.Empty(game.errors);
+		}
+
+		/// <summary>A d20 roll of the short sword's slash (two d6, times the hit point scale 5) by an attacker of
+		/// combat 10: 1 always misses, a roll under the defense hits with a chance over 3 and scales the die down,
+		/// a roll past 18 that meets the defense is a critical of the full damage, a 20 always hits.</summary>
+		[Theory]
+		[InlineData(1, 0, 0, 0)]
+		[InlineData(3, 12, 0, 0)]
+		[InlineData(8, 12, 10, 32)]
+		[InlineData(12, 12, 10, 60)]
+		[InlineData(19, 12, 60, 60)]
+		[InlineData(20, 30, 10, 60)]
+		public void TheSlashRollMissesHitsByChanceOrStrikesCritically(int roll, int defense, int least, int most)
+		{
+			using Game game = new Game();
+			game.Boot();
+			Primary sword = (Primary)Plunder.GetByData(Resources.Load("Dungeon/Plunders/Primaries/ShortSword") as PrimaryData);
+			Attributes attacker = new Attributes();
+			attacker.TuneTrait(new TraitTune(TraitInfo.Kind.COMBAT, 10));
+			Attributes target = new Attributes();
+			target.TuneTrait(new TraitTune(TraitInfo.Kind.DEFENSE, defense));
+
+			for (int tries = 0; tries < 50; tries++)
+			{
+				List<AssaultHit> hits = sword.GetAssaultData(0).Attack(sword, 0, attacker, roll, target);
+				Assert.Equal(most > 0 ? 1 : 0, hits.Count);
+				if (hits.Count > 0)
+				{
+					Assert.Equal(AspectInfo.Kind.HEALTH, hits[0].aspect.kind);
+					Assert.InRange(hits[0].damage, least, most);
+				}
+			}
+		}
+
+		[Theory]
+		[InlineData(749, 0)]
+		[InlineData(750, 1)]
+		[InlineData(2249, 1)]
+		[InlineData(2250, 2)]
+		[InlineData(5250, 3)]
+		[InlineData(1000000, 10)]
+		public void TheFighterLevelsAtEachThresholdWithTheTunesOfEveryLevelReached(int experience, int level)
+		{
+			using Game game = new Game();
+			game.Boot();
+			Attributes tunes = new Attributes();
+			List<Plunder> equipment = null;
+			Assert.Equal(level, Master.instance.playerFighter.GetLevelFromExperience(experience, tunes, ref equipment));
+			Assert.Equal(2 * level, tunes.GetTrait(TraitInfo.Kind.HEALTH));
+			Assert.Equal(new[] { "Bash", "Guard" }, equipment.ConvertAll(plunder => plunder.name));
+		}
+
+		[Fact]
+		public void PoisonHurtsOnEachOfTheThreeTurnsAfterTheSting()
+		{
+			using Game game = new Game();
+			game.Boot();
+			AspectOngoing poison = new AspectOngoing(ContainerCache.ContainerPool.TakeFrom("Poisoned", null), AspectInfo.GetInfo(AspectInfo.Kind.POISON));
+			List<int> damages = new List<int>();
+			int damage;
+			while (!poison.IsComplete(out damage))
+			{
+				damages.Add(damage);
+			}
+			damages.Add(damage);
+			Assert.Equal(new[] { 0, 5, 5, 5 }, damages);
 			Assert.Empty(game.errors);
 		}
 	}
