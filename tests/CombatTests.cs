@@ -156,7 +156,14 @@ namespace Dungeon.Tests
 			using Game game = new Game();
 			Enter(game, "Fighter", Saves.START);
 			Monster rat = Meet(game);
+			Int2 seen = rat.mapPosition;
 			Assert.Contains("m_targetName: Giant Rat", game.Show());
+			Assert.Contains("m_actionLabel: SKIP\\nTURN", game.Show());
+			for (int turns = 0; !Usable("m_primaryModel") && turns < 30; turns++)
+			{
+				Turn(game, SKIP);
+			}
+			Assert.NotEqual(seen, rat.mapPosition);
 
 			int swings = 0;
 			while (!rat.destroyQueued && player.hitPoints > 0 && swings < 20)
