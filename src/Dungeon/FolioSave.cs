@@ -31,12 +31,14 @@ namespace Dungeon
             XmlHelper.SetAttribute( xmlDoc, xmlSave, "version", SAVE_VERSION_LATEST.ToString() );
 
             XmlElement xmlPlunders = XmlHelper.AppendElement( xmlDoc, xmlSave, "plunders" );
-            foreach ( var plunder in plunders.Values )
-                xmlPlunders.AppendChild( plunder.GetXml( xmlDoc ) );
+            if ( plunders != null )
+                foreach ( var plunder in plunders.Values )
+                    xmlPlunders.AppendChild( plunder.GetXml( xmlDoc ) );
 
             XmlElement xmlMonsters = QuareVia.XmlHelper.AppendElement( xmlDoc, xmlSave, "monsters" );
-            foreach ( var monster in monsters.Values )
-                xmlMonsters.AppendChild( monster.GetXml( xmlDoc ) );
+            if ( monsters != null )
+                foreach ( var monster in monsters.Values )
+                    xmlMonsters.AppendChild( monster.GetXml( xmlDoc ) );
 
             return xmlSave;
         }
