@@ -97,6 +97,7 @@ namespace Dungeon
 				if (plunder != null)
 					AddPlunder(plunder, out dummy, out audioEvent);
 			}
+			CalculateTraitTunes();
 		}
 
 		public Treasure treasure
