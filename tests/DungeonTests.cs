@@ -85,7 +85,8 @@ namespace Dungeon.Tests
 					Assert.True((Tile.GetColliders(new Int2(x, height - 1)) & GameScene.WALL_COLLIDER_MASK) != 0);
 				}
 			}
-			BipedModel model = game.Find<BipedModel>();
+			// The player's rig; a goblin of the world's dungeons has one too.
+			BipedModel model = Engine.FindAll<BipedModel>().Find(rig => rig.name == "PlayerModel(Clone)");
 			Assert.Equal("ShortSword", Child<SpriteRenderer>(model, "m_weaponHoldAboveRight").sprite.name);
 			Assert.Equal("LeatherArmor", Child<SpriteRenderer>(model, "m_torsoLower").sprite.name);
 			Assert.Empty(game.errors);

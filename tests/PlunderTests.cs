@@ -28,6 +28,8 @@ namespace Dungeon.Tests
 			game.Do(dungeon + ".OnButton");
 			game.RunUntilScene("Game");
 			game.RunUntil(() => GameScene.instance != null && GameScene.instance.player != null);
+			// The lesson's monsters are taken away: fights are the combat tests' part.
+			Monster.DestroyInstances();
 		}
 
 		/// <summary>One press of a direction button, and the step to its end.</summary>
@@ -247,7 +249,7 @@ namespace Dungeon.Tests
 			Assert.Empty(game.errors);
 		}
 
-		/// <summary>A star for leaving with the key, one for no monster left (there are none yet), one for
+		/// <summary>A star for leaving with the key, one for no monster left (they were taken away), one for
 		/// no stash left; academy stars go to their lesson's slot, and stars never go down.</summary>
 		[Theory]
 		[InlineData("Academy1", Saves.NONE, false, "I0=\"2\" I1=\"0\"")]
