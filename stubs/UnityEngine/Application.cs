@@ -19,7 +19,6 @@ namespace UnityEngine
 
 	public class AsyncOperation
 	{
-		public bool isDone { get; internal set; }
 	}
 
 	public static class Application
@@ -121,7 +120,7 @@ namespace UnityEngine
 
 		public static AsyncOperation UnloadUnusedAssets()
 		{
-			return new AsyncOperation { isDone = true };
+			return new AsyncOperation();
 		}
 	}
 

@@ -30,8 +30,6 @@ namespace UnityEngine
 
 		public static string loadedLevelName { get; private set; }
 
-		public static int frameCount { get; private set; }
-
 		/// <summary>Set by Application.Quit: the host stops running frames.</summary>
 		public static bool quitRequested { get; internal set; }
 
@@ -69,7 +67,6 @@ namespace UnityEngine
 			}
 			CallAll("LateUpdate");
 			EndFrame();
-			frameCount++;
 		}
 
 		/// <summary>Destroys every object, forgets the loaded assets and sets the clock back: a fresh start.</summary>
@@ -88,7 +85,6 @@ namespace UnityEngine
 			loadedLevelName = null;
 			quitRequested = false;
 			Time.time = 0f;
-			frameCount = 0;
 			Serializer.Reset();
 			PlayerPrefs.Reset();
 		}

@@ -197,12 +197,6 @@ namespace UnityEngine
 
 		public void SetBool(string name, bool value) { m_bools[name] = value; }
 
-		public bool GetBool(string name)
-		{
-			bool value;
-			return m_bools.TryGetValue(name, out value) && value;
-		}
-
 		public void SetTrigger(string name) { m_bools[name] = true; }
 
 		public void SetLayerWeight(int layerIndex, float weight) { m_weights[layerIndex] = weight; }

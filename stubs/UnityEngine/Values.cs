@@ -83,8 +83,6 @@ namespace UnityEngine
 
 		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
-		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
-
 		public static Quaternion Euler(Vector3 euler)
 		{
 			Quaternion qx = Axis(1f, 0f, 0f, euler.x);
