@@ -11,14 +11,20 @@ namespace Dungeon.Tests
 		/// <summary>From Title, a new character made on the Character scene, until the academy map is loaded.</summary>
 		internal static void CreateCharacter(Game game, string vocation = "Fighter", string name = "Hobart")
 		{
-			game.Do("ButtonNewCharacter");
-			game.RunUntilScene("Character");
-			game.Do("Button" + vocation);
-			game.Do("ButtonMale");
-			game.Do("ButtonRight");
+			ChooseCharacter(game, vocation, "Male", "Right");
 			game.Do("OnNameUpdate \"" + name + "\"");
 			game.Do("ButtonCreate");
 			game.RunUntilScene("AcademyMap");
+		}
+
+		/// <summary>From Title to the Character scene, with vocation, sex and hand chosen.</summary>
+		private static void ChooseCharacter(Game game, string vocation, string sex, string hand)
+		{
+			game.Do("ButtonNewCharacter");
+			game.RunUntilScene("Character");
+			game.Do("Button" + vocation);
+			game.Do("Button" + sex);
+			game.Do("Button" + hand);
 		}
 
 		private static GameSave ReadSave(Game game, string vocation)
@@ -38,11 +44,7 @@ namespace Dungeon.Tests
 		{
 			using Game game = new Game();
 			game.Boot();
-			game.Do("ButtonNewCharacter");
-			game.RunUntilScene("Character");
-			game.Do("ButtonWizard");
-			game.Do("ButtonFemale");
-			game.Do("ButtonLeft");
+			ChooseCharacter(game, "Wizard", "Female", "Left");
 			game.Do("OnNameUpdate \"  Ada  \"");
 			game.Do("ButtonCreate");
 			game.RunUntilScene("AcademyMap");
@@ -62,11 +64,7 @@ namespace Dungeon.Tests
 		{
 			using Game game = new Game();
 			game.Boot();
-			game.Do("ButtonNewCharacter");
-			game.RunUntilScene("Character");
-			game.Do("ButtonFighter");
-			game.Do("ButtonMale");
-			game.Do("ButtonRight");
+			ChooseCharacter(game, "Fighter", "Male", "Right");
 			game.Do("OnNameUpdate \"Hobart\"");
 			Assert.True(CreateAvailable(game));
 
@@ -90,11 +88,7 @@ namespace Dungeon.Tests
 
 			using Game game = new Game(first.saveFolder);
 			game.Boot();
-			game.Do("ButtonNewCharacter");
-			game.RunUntilScene("Character");
-			game.Do("ButtonFighter");
-			game.Do("ButtonFemale");
-			game.Do("ButtonLeft");
+			ChooseCharacter(game, "Fighter", "Female", "Left");
 			game.Do("OnNameUpdate Ada");
 			game.Do("ButtonCreate");
 			Assert.Contains("m_detailText: Do you wish to restart your saved Fighter progress with a new character?", game.Show());
@@ -114,11 +108,7 @@ namespace Dungeon.Tests
 		{
 			using Game game = new Game();
 			game.Boot();
-			game.Do("ButtonNewCharacter");
-			game.RunUntilScene("Character");
-			game.Do("ButtonFighter");
-			game.Do("ButtonMale");
-			game.Do("ButtonRight");
+			ChooseCharacter(game, "Fighter", "Male", "Right");
 			game.Do("OnNameUpdate Hobart");
 			// The slider moves, then tells its handler, as a drag does.
 			game.Do("m_debugLevelSlider.set_value " + slider);
