@@ -146,15 +146,18 @@ namespace Dungeon.Tests
 		}
 
 		[Theory]
-		[InlineData("WarningPotion\t5", 4, 0)]
-		[InlineData("WarningRepair\t50", 5, 11)]
-		public void LowPotionsOrWornGearWarnOnceAVisitAndLeadToTheStore(string setting, int potions, int degrade)
+		[InlineData("WarningPotion\t5", 4, 0, 0, "minimum potion limit")]
+		[InlineData("WarningRepair\t50", 5, 11, 0, "maximum degradation limit")]
+		[InlineData("WarningPotion\t0", 0, 0, 10, "zero potions")]
+		public void LowPotionsOrWornGearWarnOnceAVisitAndLeadToTheStore(string setting, int potions, int degrade, int gold, string warning)
 		{
 			using Game game = new Game();
 			File.WriteAllText(Path.Combine(game.saveFolder, "PlayerPrefs.txt"), setting + "\n");
-			Saves.Fighter(game, Saves.Plunder("Potion", "PotionEmpty", 0, potions) + Saves.Plunder("Primary", "ShortSword", degrade), Saves.ALL, true);
+			Saves.Fighter(game, Saves.Plunder("Potion", "PotionEmpty", 0, potions) + Saves.Plunder("Primary", "ShortSword", degrade)
+				+ Saves.Plunder("Treasure", "TreasureEmpty", 0, 0, gold), Saves.ALL, true);
 			Saves.Play(game, "WorldMap");
 			Assert.Contains("Heading: Warning!", game.Show());
+			Assert.Contains(warning, game.Show());
 
 			game.Do("Warning.ButtonOptionOne");
 			game.RunUntilScene("Store");

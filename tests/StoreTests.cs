@@ -1,4 +1,6 @@
 using System.IO;
+using QuareVia;
+using UnityEngine;
 using Xunit;
 
 namespace Dungeon.Tests
@@ -18,11 +20,11 @@ namespace Dungeon.Tests
 			+ Saves.Plunder("Primary", "ShortSword", 12) + Saves.Plunder("Secondary", "Arrows", 0, 4);
 
 		[Theory]
-		[InlineData(0, 1, "variant=\"PotionEmpty\" degrade=\"0\" uses=\"12\"", 100)]
-		[InlineData(0, 4, "variant=\"Arrows\" degrade=\"0\" uses=\"10\"", 104)]
-		[InlineData(1, 0, "variant=\"ShortSword\" degrade=\"0\"", 182)]
-		[InlineData(5, 1, "variant=\"Dagger\"", 180)]
-		public void AcceptedChangeIsPaidAndWrittenToTheSave(int tab, int row, string plunder, int gold)
+		[InlineData(0, 0, "variant=\"PotionEmpty\" degrade=\"0\" uses=\"20\"", 20, false)]
+		[InlineData(0, 4, "variant=\"Arrows\" degrade=\"0\" uses=\"10\"", 104, false)]
+		[InlineData(1, 0, "variant=\"ShortSword\" degrade=\"0\"", 182, false)]
+		[InlineData(5, 1, "variant=\"Dagger\"", 180, true)]
+		public void AcceptedChangeIsPaidAndWrittenToTheSave(int tab, int row, string plunder, int gold, bool equipTutorial)
 		{
 			using Game game = new Game();
 			OpenStore(game, GEAR, 200);
@@ -33,6 +35,7 @@ namespace Dungeon.Tests
 			Assert.Contains(plunder, save);
 			Assert.Contains("variant=\"TreasureEmpty\" degrade=\"0\" uses=\"0\" silver=\"0\" gold=\"" + gold + "\"", save);
 			Assert.Contains("Gold: " + gold, game.Show());
+			Assert.Equal(equipTutorial, game.Show().Contains("m_tutorialText: Tap an item you own"));
 
 			game.Do("Exit.ButtonExit");
 			game.RunUntilScene("WorldMap");
@@ -82,6 +85,18 @@ namespace Dungeon.Tests
 			Assert.Contains("Action: Buy 20", shown);
 			Assert.Contains("Label: Cost 30", shown);
 			Assert.DoesNotContain("Action: Buy 30", shown);
+			Assert.Empty(game.errors);
+		}
+
+		[Fact]
+		public void EquipIsOffUntilAListOfOwnedItemsIsOpen()
+		{
+			using Game game = new Game();
+			OpenStore(game, GEAR, 200);
+			InputButton equip = Engine.FindAll<InputButton>().Find(b => b.name == "Equip");
+			Assert.False(equip.uiButton.interactable);
+			game.Do("SlotListModel[5].OnListButton");
+			Assert.True(equip.uiButton.interactable);
 			Assert.Empty(game.errors);
 		}
 

@@ -135,8 +135,8 @@ namespace Dungeon
         }
 
         /// <summary>
-        /// Sums all saved potions and treasure into temporary empties. Returns true only for low
-        /// potions or a gadget below repairLimit. zeroPotions alone does not make it true.
+        /// Sums all saved potions and treasure into temporary empties. Returns true for low
+        /// potions, for no potions with gold to buy some, or for a gadget below repairLimit.
         /// </summary>
         public static bool CheckWarnings(int potionLimit, out bool zeroPotions, out bool warnPotions, int repairLimit, out bool warnRepair)
         {
@@ -178,12 +178,12 @@ namespace Dungeon
                 }
             }
 
-            // The else means zeroPotions is only set when potionLimit is 0 or less, e.g. limit 0,
-            // uses 0 and gold above 0.
+            // Low potions take the place of zero potions, so zeroPotions is only set when
+            // potionLimit is 0 or less, e.g. limit 0, uses 0 and gold above 0.
             if (tempPotion.uses < potionLimit)
                 warnings = warnPotions = true;
             else if (tempPotion.uses < 1 && tempTreasure.convertedGold > 0)
-                zeroPotions = true;
+                warnings = zeroPotions = true;
 
             return warnings;
         }
@@ -353,7 +353,8 @@ namespace Dungeon
         {
             // Find initial equip item in list, slotItems indexing should be same as the list order
             SlotInterface equipSlot = null;
-            // Stays -1 when nothing is listed, and OnSlotSelect then disables the equip button.
+            // Stays -1 unless an owned choice is listed, and OnSlotSelect then disables the equip
+            // button.
             int equipIndex = -1;
 
             // Fixed position, dynamic - scrollable list sizing
@@ -387,7 +388,6 @@ namespace Dungeon
                     if (equipSlot == null)
                     {
                         equipSlot = refill.plunder.slotInterface;
-                        equipIndex = fixedIndex;
                     }
 
                     ++fixedIndex;
@@ -408,7 +408,6 @@ namespace Dungeon
                     if (equipSlot == null)
                     {
                         equipSlot = repair.gadget.slotInterface;
-                        equipIndex = fixedIndex;
                     }
 
                     ++fixedIndex;
@@ -482,7 +481,6 @@ namespace Dungeon
                         if (equipSlot == null)
                         {
                             equipSlot = listSlot;
-                            equipIndex = fixedIndex;
                         }
 
                         ++fixedIndex;
@@ -702,7 +700,7 @@ namespace Dungeon
                 SavePlayerPlunders();
 
                 // Tutorial for new store player equipping after buying
-                if (!(m_slotSelected.slotObj is Potion) && !QuareVia.TutorialSave.CheckCompleted(m_storeEquipTutorial))
+                if (!(plunder is Potion) && !QuareVia.TutorialSave.CheckCompleted(m_storeEquipTutorial))
                 {
                     // Start store equip purchase tutorial
                     QuareVia.TutorialDataModel.StartTutorial(m_storeEquipTutorial);
