@@ -356,7 +356,7 @@ namespace Dungeon.Tests
 			Assert.Contains("m_targetName: " + monster.displayName, game.Show());
 			Assert.Empty(game.errors);
 		}
-			[Theory]
+		[Theory]
 		[InlineData("Academy1", "", 1)]
 		[InlineData("Academy9", "1 1 1 1 1 1 1 1 0", 7)]
 		public void EachMonsterOfTheLessonStandsOnAMonsterPlaceOfItsOwn(string dungeon, string stars, int count)

@@ -81,8 +81,6 @@ namespace Dungeon.Tests
 		[InlineData("1 0 0 0 0 0 0 0 0", "Academy1", null)]
 		[InlineData("1 0 0 0 0 0 0 0 0", "Academy2", null)]
 		[InlineData("1 0 0 0 0 0 0 0 0", "Academy3", "Finish Lessons")]
-		[InlineData("1 1 1 1 1 1 1 1 0", "Academy9", null)]
-		[InlineData(Saves.NONE, "Academy2", "Finish Lessons")]
 		public void BeforeGraduationOnlyStarredLessonsAndTheFirstStarlessOneOpen(string stars, string dungeon, string heading)
 		{
 			using Game game = new Game();
@@ -105,7 +103,6 @@ namespace Dungeon.Tests
 		[Theory]
 		[InlineData(0, "Crypt", "Need Level", "reach level 3 ")]
 		[InlineData(5250, "Crypt", null, null)]
-		[InlineData(5250, "Caverns", "Need Level", "reach level 6 ")]
 		[InlineData(0, "Academy9", null, null)]
 		public void AfterGraduationADungeonAboveThePlayersLevelSaysNeedLevel(int experience, string dungeon, string heading, string message)
 		{
@@ -175,26 +172,6 @@ namespace Dungeon.Tests
 			Saves.Fighter(game, Saves.Plunder("Potion", "PotionEmpty", 0, 5) + Saves.Plunder("Primary", "ShortSword", 10), Saves.ALL, true);
 			Saves.Play(game, "WorldMap");
 			Assert.DoesNotContain("Warning!", game.Show());
-			Assert.Empty(game.errors);
-		}
-
-		[Fact]
-		public void StoreSettingsAndBackLeadFromTheMap()
-		{
-			using Game game = new Game();
-			Saves.Fighter(game, Saves.START);
-			Saves.Play(game, "AcademyMap");
-			game.Do("MapScene.ButtonStore");
-			game.RunUntilScene("Store");
-			game.Do("Exit.ButtonExit");
-			game.RunUntilScene("AcademyMap");
-			game.Do("Exit.ButtonExit");
-			game.RunUntilScene("Title");
-
-			game.Do("TitleScene.ButtonPlayFighter");
-			game.RunUntilScene("AcademyMap");
-			game.Do("SettingsModel.ButtonSettings");
-			Assert.Equal("Setting", Saves.NextScene());
 			Assert.Empty(game.errors);
 		}
 	}

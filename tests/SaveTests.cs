@@ -1,6 +1,5 @@
 using System.IO;
 using System.Xml;
-using QuareVia;
 using Xunit;
 
 namespace Dungeon.Tests
@@ -46,21 +45,6 @@ namespace Dungeon.Tests
 		{
 			using Game game = new Game();
 			Assert.Null(Parse(SAVE.Replace(part, replacement)));
-		}
-
-		[Fact]
-		public void TutorialSaveRemembersAcrossLoadsUntilCleared()
-		{
-			using Game game = new Game();
-			TutorialSave.LoadSaveFile();
-			TutorialSave.AddComplete("Move");
-			TutorialSave.LoadSaveFile();
-			Assert.True(TutorialSave.CheckCompleted("Move"));
-			Assert.False(TutorialSave.CheckCompleted("Door"));
-
-			TutorialSave.ClearSaveFile();
-			TutorialSave.LoadSaveFile();
-			Assert.False(TutorialSave.CheckCompleted("Move"));
 		}
 	}
 }

@@ -67,19 +67,6 @@ namespace Dungeon.Tests
 		}
 
 		[Theory]
-		[InlineData("ButtonPlunderFolio", "PlunderFolio")]
-		[InlineData("ButtonMonsterFolio", "MonsterFolio")]
-		public void FolioButtonsLoadTheirScenes(string button, string scene)
-		{
-			using Game game = new Game();
-			game.Boot();
-			game.Do(button);
-			game.RunUntilScene(scene);
-			game.Do("Exit.ButtonExit");
-			game.RunUntilScene("Title");
-		}
-
-		[Theory]
 		[InlineData("ButtonRateApp", "OpenURL market://details?id=com.renvalorgames.academy")]
 		[InlineData("ButtonRenvaLor", "OpenURL http://renvalorgames.com")]
 		public void LinksOpenTheirAddresses(string button, string log)

@@ -47,10 +47,7 @@ namespace UnityEngine
 	{
 		public Material(Shader shader)
 		{
-			this.shader = shader;
 		}
-
-		public Shader shader { get; set; }
 	}
 
 	public class Sprite : Object

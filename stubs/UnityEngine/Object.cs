@@ -161,8 +161,6 @@ namespace UnityEngine
 		internal bool m_persistent;
 		private readonly Transform m_transform;
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name) : this(name, false) { }
 
 		internal GameObject(string name, bool asset)
@@ -212,6 +210,12 @@ namespace UnityEngine
 			}
 			bool wasActive = activeInHierarchy;
 			m_activeSelf = value;
+			WakeOrSleep(wasActive);
+		}
+
+		/// <summary>Wakes or puts to sleep what a change of activity or parent turned on or off in a scene.</summary>
+		internal void WakeOrSleep(bool wasActive)
+		{
 			if (inScene && !Engine.building)
 			{
 				if (!wasActive && activeInHierarchy)
@@ -422,17 +426,7 @@ namespace UnityEngine
 				this.position = position;
 				eulerAngles = euler;
 			}
-			if (gameObject.inScene && !Engine.building)
-			{
-				if (!wasActive && gameObject.activeInHierarchy)
-				{
-					Engine.Wake(gameObject);
-				}
-				else if (wasActive && !gameObject.activeInHierarchy)
-				{
-					Engine.Sleep(gameObject);
-				}
-			}
+			gameObject.WakeOrSleep(wasActive);
 		}
 
 		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
