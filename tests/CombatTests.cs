@@ -304,21 +304,22 @@ namespace Dungeon.Tests
 		}
 
 		[Fact]
-		public void ASwordAtItsLastUseBreaksOnTheSwingAndTheFistsTakeOver()
+		public void ASpearAtItsLastUseBreaksOnTheThrustAndTheFistsTakeOverWithoutItsCombat()
 		{
 			using Game game = new Game();
-			Enter(game, "Fighter", Saves.Plunder("Primary", "ShortSword", 19) + Saves.Plunder("Armor", "LeatherArmor"));
+			Enter(game, "Fighter", Saves.Plunder("Primary", "Spear", 24) + Saves.Plunder("Armor", "LeatherArmor"));
 			Monster rat = Meet(game);
 			Strike(game, rat, "m_primaryModel");
 
 			Dismiss(game);
 			game.RunUntil(() => game.Show().Contains("m_headingText: Item Broken!"));
-			Assert.Contains("Your Short Sword is damaged beyond use!", game.Show());
+			Assert.Contains("Your Spear is damaged beyond use!", game.Show());
 			game.Do("m_exitPopup.ButtonOptionOne");
 			Assert.IsType<Primary>(Selected<Primary>(SlotData.Kind.PRIMARY));
 			Assert.Equal("Fists", Selected<Primary>(SlotData.Kind.PRIMARY).name);
-			// A bite that wears the broken sword again before its popup shows is logged as such.
-			Assert.All(game.errors, error => Assert.Equal("Degraded gadget replaced before shown: Short Sword", error));
+			Assert.Equal(0, GameScene.instance.player.inventory.attributes.GetTrait(TraitInfo.Kind.COMBAT));
+			// A bite that wears the broken spear again before its popup shows is logged as such.
+			Assert.All(game.errors, error => Assert.Equal("Degraded gadget replaced before shown: Spear", error));
 		}
 
 		/// <summary>The last lesson fills every monster place, so the one beyond the start room's door comes

@@ -2,6 +2,7 @@ using System.IO;
 using System.Reflection;
 using QuareVia;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Dungeon.Tests
@@ -75,6 +76,26 @@ namespace Dungeon.Tests
 			Assert.Equal("Game", Saves.NextScene());
 			Assert.Equal("Academy1", GameDungeon().name);
 			Assert.Empty(game.errors);
+		}
+
+		[Fact]
+		public void EachLessonLightsOneStarForEachStarEarned()
+		{
+			using Game game = new Game();
+			Saves.Fighter(game, Saves.START, "1 2 3 0 0 0 0 0 0", false, "AcademyMap");
+			Saves.Play(game, "AcademyMap");
+			string lit = "";
+			foreach (string dungeon in new[] { "Academy1", "Academy2", "Academy3" })
+			{
+				DungeonView view = Engine.FindAll<DungeonView>().Find(v => v.name == dungeon);
+				foreach (string star in new[] { "m_star1", "m_star2", "m_star3" })
+				{
+					Image image = (Image)typeof(DungeonView).GetField(star, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+					lit += image.sprite == Master.instance.mapStarOnSprite ? "*" : "-";
+				}
+				lit += " ";
+			}
+			Assert.Equal("*-- **- *** ", lit);
 		}
 
 		[Theory]

@@ -145,6 +145,11 @@ namespace Dungeon.Tests
 			game.Do("DirR.DownEvent");
 			game.Frames(240);
 			Assert.Equal(new Int2(15, 12), position);
+
+			// Released as the level is torn down, the closed double door frees its three cells.
+			Assert.NotEqual(0, Tile.GetColliders(new Int2(11, 8)) & Tile.GetColliders(new Int2(13, 8)));
+			Door.DestroyInstances();
+			Assert.Equal(0, Tile.GetColliders(new Int2(11, 8)) | Tile.GetColliders(new Int2(12, 8)) | Tile.GetColliders(new Int2(13, 8)));
 			Assert.Empty(game.errors);
 		}
 
@@ -223,13 +228,15 @@ namespace Dungeon.Tests
 			Loot(game, "Spear");
 			Assert.Contains("m_headingText: Sell One Item", game.Show());
 
-			game.Do("m_slotModels[2].OnButton");
+			// The sword in hand is given up, so the spear takes its place and its stats.
+			game.Do("m_slotModels[0].OnButton");
 			game.Do("ChooserModel.ButtonChoiceAccepted");
-			Assert.Contains("destroy Staff in exchange for gold?", game.Show());
+			Assert.Contains("destroy Short Sword in exchange for gold?", game.Show());
 			game.Do("m_convertPopup.ButtonOptionOne");
 			Inventory inventory = GameScene.instance.player.inventory;
-			Assert.Equal(new[] { "ShortSword", "Dagger", "Spear", "Mace" }, inventory.GetSlotChoices(SlotData.Kind.PRIMARY).ConvertAll(p => p.name));
-			Assert.Equal(7, inventory.treasure.gold);
+			Assert.Equal(new[] { "Spear", "Dagger", "Staff", "Mace" }, inventory.GetSlotChoices(SlotData.Kind.PRIMARY).ConvertAll(p => p.name));
+			Assert.Equal(1, inventory.attributes.GetTrait(TraitInfo.Kind.COMBAT));
+			Assert.Equal(10, inventory.treasure.gold);
 			Assert.Empty(game.errors);
 		}
 

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using QuareVia;
 using UnityEngine;
 using Xunit;
@@ -43,6 +44,19 @@ namespace Dungeon.Tests
 		}
 
 		[Fact]
+		public void ARubyIsBrokenWhenGoldAndSilverFallShort()
+		{
+			using Game game = new Game();
+			OpenStore(game, GEAR + Saves.Plunder("Treasure", "TreasureEmpty").Replace("ruby=\"0\"", "ruby=\"1\""), 10);
+			game.Do("SlotListModel[5].OnListButton");
+			game.Do("SlotItemModel[1].OnActionButton");
+			game.Do("Confirm.ButtonOptionOne");
+			Assert.Contains("variant=\"Dagger\"", game.SaveFile("Fighter.txt"));
+			Assert.Contains("silver=\"0\" gold=\"90\" ruby=\"0\"", game.SaveFile("Fighter.txt"));
+			Assert.Empty(game.errors);
+		}
+
+		[Fact]
 		public void SaleIsAQuarterOfTheCostButTheLastOfASlotWithADefaultStays()
 		{
 			using Game game = new Game();
@@ -53,7 +67,10 @@ namespace Dungeon.Tests
 			game.Do("SlotListModel[3].OnListButton");
 			game.Do("SlotItemModel[0].OnActionButton");
 			Assert.Contains("for 12 gold?", game.Show());
+			Player player = (Player)typeof(StoreScene).GetField("m_player", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.Find<StoreScene>());
+			Assert.Equal(2, player.inventory.attributes.GetTrait(TraitInfo.Kind.DEFENSE));
 			game.Do("Confirm.ButtonOptionOne");
+			Assert.Equal(0, player.inventory.attributes.GetTrait(TraitInfo.Kind.DEFENSE));
 			string save = game.SaveFile("Fighter.txt");
 			Assert.DoesNotContain("LeatherArmor", save);
 			Assert.Contains("gold=\"212\"", save);

@@ -146,7 +146,7 @@ public abstract class AnimationModel : MonoBehaviour {
           if (param.type == paramType) {
             return true;
           } else {
-            Debug.LogError("AnimationModel " + name + " parameter " + m_movingBool + " not " + paramType);
+            Debug.LogError("AnimationModel " + name + " parameter " + paramName + " not " + paramType);
             break;
           }
         }

@@ -153,10 +153,12 @@ namespace Dungeon
 
         protected override void Release()
         {
+            DisableTarget();
+            // The caches are dropped after base.Release, whose ListRemove reads them to clear a
+            // double door's three cells.
+            base.Release();
             m_spriteCacheL = null;
             m_spriteCacheR = null;
-            DisableTarget();
-            base.Release();
         }
 
         /// <summary>

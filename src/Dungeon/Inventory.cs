@@ -393,7 +393,7 @@ namespace Dungeon
 
 		/// <summary>
 		/// The plunder is matched by reference, not by duplicate equality. After removal the stats
-		/// are not recalculated here.
+		/// and skin are refitted, since the sold item may have been the selection.
 		/// </summary>
 		public bool SellItem(Plunder plunder)
 		{
@@ -408,8 +408,9 @@ namespace Dungeon
 				if (plunders[index] == plunder)
 				{
 					CashOutPlunder(plunder);
-					m_player.SetBipedSkin();
 					plunders.RemoveAt(index);
+					CalculateTraitTunes();
+					m_player.SetBipedSkin();
 					return true;
 				}
 			}
@@ -423,6 +424,8 @@ namespace Dungeon
 			string audioEvent;
 			foreach (Plunder plunder in equipment)
 				AddPlunder(plunder, out plunders, out audioEvent);
+			CalculateTraitTunes();
+			m_player.SetBipedSkin();
 		}
 
 		/// <summary>
@@ -450,7 +453,10 @@ namespace Dungeon
 
 			// At least one item was removed...
 			if (change)
+			{
+				CalculateTraitTunes();
 				m_player.SetBipedSkin();
+			}
 		}
 
 		/// <summary>
@@ -600,6 +606,7 @@ namespace Dungeon
 			CashOutPlunder(plunder);
 
 			// The drop was added to the inventory.
+			CalculateTraitTunes();
 			m_player.SetBipedSkin();
 
 			float distance = GameScene.instance.zoomDistance;

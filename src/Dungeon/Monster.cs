@@ -632,7 +632,7 @@ namespace Dungeon
 			if (m_statBar == null)
 			{
 				// Fill is the fraction of hit points left, e.g. 15 of 20 gives 0.75.
-				m_statBar = StatBar.Acquire(new Vector3(0, 0.6f, 0), Color.green, renderParent);
+				m_statBar = StatBar.Acquire(new Vector3(0, 0.6f, 0), color, renderParent);
 				m_statBar.SetFill((float)hitPoints / (float)hitPointsMax);
 			}
 			else

@@ -105,7 +105,7 @@ namespace Dungeon
                 }
             }
             SetListSize(index);
-            // With an empty list this passes null and DoSlotSelect calls InstantiateModel on it.
+            // With an empty list this passes null, which only clears the outlines.
             OnSlotSelect(selectMonster);
             m_itemScrollbar.value = 1f;
         }
@@ -158,7 +158,7 @@ namespace Dungeon
                     slotModel.SetOutline(false);
                 }
             }
-            if (anyReset || reset == BoolReset.RESET) {
+            if (monster != null && (anyReset || reset == BoolReset.RESET)) {
                 if (m_animationModel != null) {
                     // Destroyed immediately so the old model is gone before the new one joins the
                     // same rig.

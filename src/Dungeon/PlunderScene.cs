@@ -143,7 +143,7 @@ namespace Dungeon
                 }
             }
             SetListSize(index);
-            // With an empty list this passes null, and DoSlotSelect reads slotScarce from it.
+            // With an empty list this passes null, which only clears the outlines.
             OnSlotSelect(selectSlot, selectSwap);
             m_itemScrollbar.value = 1f;
         }
@@ -194,7 +194,7 @@ namespace Dungeon
                     slotModel.SetOutline(false);
                 }
             }
-            if (anyReset || reset == BoolReset.RESET) {
+            if (slotObj != null && (anyReset || reset == BoolReset.RESET)) {
                 // Common items are always shown; rare ones only once owned in the folio.
                 if (!slotObj.slotScarce || Master.instance.CheckFolioPlunder(slotObj)) {
                     m_detailModel.Initialize(0, (Attributes)null, slotObj);

@@ -208,10 +208,8 @@ namespace Dungeon
 		{
 			if (secondary.m_data.assault == m_data.assault)
 			{
-				// Adds the other item's charges instead of taking the larger one, so the total can
-				// exceed baseUses.
 				if (secondary.m_data.baseUses > 0 && secondary.m_uses > m_uses)
-					m_uses	+= secondary.m_uses;
+					m_uses	= secondary.m_uses;
 			}
 			else Debug.LogError("Secondary set uses aspect mismatch: " + secondary.m_data.assault.name + " != " + m_data.assault.name);
 		}

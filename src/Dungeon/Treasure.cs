@@ -173,6 +173,12 @@ namespace Dungeon
             // Pay extra with gold overlap
             if (extra > 0)
             {
+                // Whole rubies are broken into gold while gold and silver together fall short.
+                while (m_ruby > 0 && m_gold + SilverToGold(m_silver) < extra)
+                {
+                    m_ruby  -= 1;
+                    m_gold  += RubyToGold(1);
+                }
                 if (m_gold >= extra)
                     m_gold  -= extra;
                 else
