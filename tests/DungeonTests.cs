@@ -193,22 +193,23 @@ namespace Dungeon.Tests
 			Assert.Empty(game.errors);
 		}
 
-		/// <summary>A block turned as the level is built from blocks: cell (1, 0) of a 2x2 block,
-		/// with its rotation, lands where the turn puts it, turned as well.</summary>
+		/// <summary>A block turned as the level is built from blocks: cell (2, 0) of a 3x2 block, with its
+		/// rotation, lands where the turn puts it, turned as well; turned by 90 or 270 degrees the block is
+		/// two cells wide, so it fits beside the right edge of a 4x4 level.</summary>
 		[Theory]
-		[InlineData(TileMap.Rotation.ANGLE_0, 1, 0, 90f)]
-		[InlineData(TileMap.Rotation.ANGLE_90, 1, 1, 180f)]
-		[InlineData(TileMap.Rotation.ANGLE_180, 0, 1, 270f)]
-		[InlineData(TileMap.Rotation.ANGLE_270, 0, 0, 0f)]
-		public void ACopiedBlockTurnsWithItsCells(TileMap.Rotation turn, int x, int y, float rotation)
+		[InlineData(TileMap.Rotation.ANGLE_0, 1, 3, 1, 90f)]
+		[InlineData(TileMap.Rotation.ANGLE_90, 2, 3, 3, 180f)]
+		[InlineData(TileMap.Rotation.ANGLE_180, 1, 1, 2, 270f)]
+		[InlineData(TileMap.Rotation.ANGLE_270, 2, 2, 1, 0f)]
+		public void ACopiedBlockTurnsWithItsCells(TileMap.Rotation turn, int px, int x, int y, float rotation)
 		{
 			using Game game = new Game();
-			TileMap block = new TileMap("Roles", 2, 2, BoolReset.RESET);
-			block.SetCell(1, 0, 1, 90f);
+			TileMap block = new TileMap("Roles", 3, 2, BoolReset.RESET);
+			block.SetCell(2, 0, 1, 90f);
 			TileMap level = new TileMap("Roles", 4, 4, BoolReset.RESET);
 
-			Assert.True(level.CopyBlock(2, 2, turn, block, new IntRect(0, 0, 2, 2)));
-			TileMap.Cell cell = level.GetCell(2 + x, 2 + y);
+			Assert.True(level.CopyBlock(px, 1, turn, block, new IntRect(0, 0, 3, 2)));
+			TileMap.Cell cell = level.GetCell(x, y);
 			Assert.Equal(1u, cell.tile);
 			Assert.Equal(rotation, cell.rotation);
 		}

@@ -51,11 +51,11 @@ namespace FunTileCore
     
     public bool AddOrder(int order, uint id)
     {
-      if (id < m_orders.Count && order >= 0 && order <= m_orders.Count)
+      if (id < m_roles.Count && order >= 0 && order <= m_orders.Count)
       {
         if (order >= 0 && order <= m_orders.Count)
         {
-          m_orders.RemoveAt(order);
+          m_orders.Insert(order, id);
         }
         return true;
       }
@@ -211,11 +211,13 @@ namespace FunTileCore
       for (int i = m_orders.Count - 1; i >= 0; i--)
       {
         uint tile = m_orders[i];
-        if (!exists[tile])
+        if (tile >= exists.Length || !exists[tile])
         {
-          exists[tile] = true;
-          // A role whose sprite is null is dropped from the order.
-          if (m_roles[(int)tile].sprite == null)
+          if (tile < exists.Length)
+            exists[tile] = true;
+          // An id past the roles, a deleted role or a role whose sprite is null is dropped from
+          // the order.
+          if (GetSprite(tile) == null)
           {
             if (log == QuareVia.BoolLog.ON)
             {

@@ -403,11 +403,11 @@ namespace FunTileCore
     public TileMap GetBlock(int x1, int y1, int x2, int y2)
     {
       // The clone matches the clamped block; since TileMap sizes are at least 1, an empty clamp
-      // still yields a 1x1 map of zeroed cells.
+      // still yields a map of zeroed cells, at least 1x1.
       IntRect r = IntRect.OrderMinMax(x1, y1, x2, y2, IntRect.Inclusive.TRUE);
       r.ClampPositive(m_width, m_height);
       TileMap cloneMap = new TileMap(m_name, r.width, r.height, BoolReset.SKIP);
-      if (cloneMap.cellWidth > 0 && cloneMap.m_height > 0)
+      if (r.width > 0 && r.height > 0)
       {
         int srcDown = 0;
         for (int y = r.y; y < r.yEnd; y++)
@@ -464,7 +464,8 @@ namespace FunTileCore
     
     /// <summary>
     /// Pastes srcRect rotated by a multiple of 90 degrees about its own corner, also turning each
-    /// cell's rotation.
+    /// cell's rotation. At 90 and 270 degrees the pasted block is srcRect's height wide and its
+    /// width tall.
     /// </summary>
     public bool CopyBlock(int px, int py, Rotation rotate, TileMap srcMap, IntRect srcRect)
     {
@@ -472,7 +473,8 @@ namespace FunTileCore
       if (srcRect.width > 0 && srcRect.height > 0)
       {
         IntRect dstRect = new IntRect(0, 0, cellWidth, cellHeight);
-        IntRect copyRect = new IntRect(px, py, srcRect.width, srcRect.height);
+        bool turned = rotate == Rotation.ANGLE_90 || rotate == Rotation.ANGLE_270;
+        IntRect copyRect = new IntRect(px, py, turned ? srcRect.height : srcRect.width, turned ? srcRect.width : srcRect.height);
         if (!dstRect.Contains(copyRect, IntRect.Inverse.FALSE))
         {
           return false;
@@ -486,9 +488,9 @@ namespace FunTileCore
           rotation = 90f;
           // At 90 degrees the first source cell lands top-right and each source row fills a
           // destination column downward; b steps back up and one column left.
-          dst = px + (srcRect.width - 1) + (py * cellWidth);
+          dst = px + (srcRect.height - 1) + (py * cellWidth);
           a = cellWidth;
-          b = -(1 + (srcRect.height * cellWidth));
+          b = -(1 + (srcRect.width * cellWidth));
         }
         else if (rotate == Rotation.ANGLE_180)
         {
@@ -502,9 +504,9 @@ namespace FunTileCore
         {
           rotation = 270f;
           // At 270 degrees writing starts bottom-left and runs upward, then one column right.
-          dst = px + ((py + srcRect.height - 1) * cellWidth);
+          dst = px + ((py + srcRect.width - 1) * cellWidth);
           a = -cellWidth;
-          b = 1 + (srcRect.height * cellWidth);
+          b = 1 + (srcRect.width * cellWidth);
         }
         else
         {
