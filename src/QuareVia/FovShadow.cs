@@ -136,9 +136,9 @@ namespace QuareVia
             break;
           }
           double cellDist = (deltaX * deltaX) + (deltaY * deltaY);
-          float brightness = 0f;
-          // With FULL lighting brightness stays 0, so callers must not read 0 as unseen; with
-          // FALL_OFF a cell at distance 3 in range 4 gets 1 - 9/20.25, about 0.56.
+          float brightness = m_light == Light.FULL ? 1f : 0f;
+          // With FULL lighting every visible cell is fully lit; with FALL_OFF a cell at distance
+          // 3 in range 4 gets 1 - 9/20.25, about 0.56.
           if (m_light == Light.FALL_OFF && cellDist <= m_rangeSquare)
           {
             brightness = (float)(1d - (cellDist / m_rangeSquare));

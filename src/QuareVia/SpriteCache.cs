@@ -207,8 +207,10 @@ namespace QuareVia
 
             InitializeContainer(newName, parent);
             // Stays disabled until a sprite is set. DirectSet below re-enables it when the
-            // original has one.
+            // original has one. The sprite a pooled renderer held is cleared, so setting the same
+            // one again counts as a change.
             m_spriteRenderer.enabled = false;
+            m_spriteRenderer.sprite = null;
             m_render.Set(m_spriteRenderer);
 
             if (original != null)

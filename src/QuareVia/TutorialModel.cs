@@ -79,10 +79,9 @@ namespace QuareVia
 
 		private void OnDestroy()
 		{
-			if (initialized)
-			{
-				InputBase.s_tutorialListeners -= InputReceived;
-			}
+			// Teardown may have destroyed an inspector object first, so this does not ask
+			// initialized; removing a listener that was never added does nothing.
+			InputBase.s_tutorialListeners -= InputReceived;
 		}
 
 		public bool StartTutorial(TutorialData tutorial, ExitHandler exitHandler)
