@@ -375,8 +375,8 @@ namespace SpriteTile
             pUpperRight.x = Mathf.Min(newLowerLeftX + m_viewSize.x - 1, mapSizeX - 1);
             pUpperRight.y = Mathf.Min(newLowerLeftY + m_viewSize.y - 1, mapSizeY - 1);
     
-            int topY = newLowerLeftY + m_viewSize.y;
-            int topX = newLowerLeftX + m_viewSize.x;
+            int topY = newLowerLeftY + m_viewSize.y - 1;
+            int topX = newLowerLeftX + m_viewSize.x - 1;
     
             int oldTopY = m_lastCamPos.y + m_viewSize.y;
             int oldTopX = m_lastCamPos.x + m_viewSize.x;
@@ -385,8 +385,8 @@ namespace SpriteTile
             Vector3 worldTransform = Vector3.zero;
             worldTransform.y = (float)newLowerLeftY;
             
-            // The inclusive bounds and the <= checks on old edges mean the edge rows and columns
-            // are redrawn as well. They count as new.
+            // The <= checks on the old lower edges mean those rows and columns are redrawn as well.
+            // They count as new.
             for(int yy = newLowerLeftY; yy <= topY; ++yy)
             {
                 //Is this a row of sprites that was already on screen
@@ -653,7 +653,7 @@ namespace SpriteTile
 		public static void SetCamera(Camera[] cameras, int border)
 		{
 			// If we're resetting the camera, don't go all the way back to level origin
-			bool updateCam = (cameraInitialized && tileCameras != null);
+			bool updateCam = (cameraInitialized && tileCameras != null && tileLayer != null);
 
 			if (cameras == null || cameras.Length < 1)
 			{
@@ -786,9 +786,14 @@ namespace SpriteTile
 			// Setup static members
 			TileStack tile = null;
 
-			// Clear first
+			// Clear first, keeping the cameras that SetCamera gave
 			if (s_loadedLevel != null)
+			{
+				TileCamera[] cameras = tileCameras;
 				UnloadLevel();
+				tileCameras = cameras;
+				cameraInitialized = true;
+			}
 
 			// Get new level
 			s_loadedLevel = level;
