@@ -581,7 +581,7 @@ namespace Dungeon
 		}
 
 		/// <summary>
-		/// Chooser callback. If the player chose the new item, the loop's write leaves the list
+		/// Chooser callback. If the player chose the new item or cancelled, the loop's write leaves the list
 		/// unchanged and the new item is cashed out. Otherwise the chosen held item is replaced in
 		/// place, keeping its position, so a replaced selected item also changes element 0.
 		/// </summary>
@@ -589,8 +589,9 @@ namespace Dungeon
 		{
 			// Remove the plunder from the spot occupied by the drop.
 			CashOutData cashOutData = parameter as CashOutData;
-			// The cancelled flag is not checked. A null choice matches nothing here, and
-			// CashOutPlunder ignores null.
+			// A cancelled or empty choice keeps the held items and cashes out the new drop.
+			if (cancelled || plunder == null)
+				plunder = cashOutData.newDrop.plunder;
 			for (int index = 0; index < cashOutData.plunders.Count; index++)
 			{
 				if (cashOutData.plunders[index] == plunder)
