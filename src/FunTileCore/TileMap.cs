@@ -409,11 +409,11 @@ namespace FunTileCore
       TileMap cloneMap = new TileMap(m_name, r.width, r.height, BoolReset.SKIP);
       if (r.width > 0 && r.height > 0)
       {
-        int srcDown = 0;
+        int dstY = 0;
         for (int y = r.y; y < r.yEnd; y++)
         {
           int src = r.x + (y * cellWidth);
-          int dst = (srcDown++) * cloneMap.cellWidth;
+          int dst = (dstY++) * cloneMap.cellWidth;
           System.Array.Copy(m_map, src, cloneMap.m_map, dst, cloneMap.cellWidth);
         }
       }
@@ -435,11 +435,11 @@ namespace FunTileCore
         {
           return false;
         }
-        int srcDown = py;
+        int dstY = py;
         for (int y = srcRect.y; y < srcRect.yEnd; y++)
         {
           int src = srcRect.x + (y * srcMap.cellWidth);
-          int dst = px + (srcDown++ * cellWidth);
+          int dst = px + (dstY++ * cellWidth);
           // SET copies raw bits including empties; SKIP leaves destination cells under empty
           // source cells unchanged.
           if (empties == Empties.SET)
@@ -481,40 +481,40 @@ namespace FunTileCore
         }
         float rotation;
         int dst;
-        int a;
-        int b;
+        int cellStep;
+        int rowStep;
         if (rotate == Rotation.ANGLE_90)
         {
           rotation = 90f;
           // At 90 degrees the first source cell lands top-right and each source row fills a
-          // destination column downward; b steps back up and one column left.
+          // destination column downward; rowStep steps back up and one column left.
           dst = px + (srcRect.height - 1) + (py * cellWidth);
-          a = cellWidth;
-          b = -(1 + (srcRect.width * cellWidth));
+          cellStep = cellWidth;
+          rowStep = -(1 + (srcRect.width * cellWidth));
         }
         else if (rotate == Rotation.ANGLE_180)
         {
           rotation = 180f;
           dst = px + (srcRect.width - 1) + ((py + srcRect.height - 1) * cellWidth);
-          a = -1;
+          cellStep = -1;
           // At 180 degrees writing runs backwards from the bottom-right corner.
-          b = -cellWidth + srcRect.width;
+          rowStep = -cellWidth + srcRect.width;
         }
         else if (rotate == Rotation.ANGLE_270)
         {
           rotation = 270f;
           // At 270 degrees writing starts bottom-left and runs upward, then one column right.
           dst = px + ((py + srcRect.width - 1) * cellWidth);
-          a = -cellWidth;
-          b = 1 + (srcRect.width * cellWidth);
+          cellStep = -cellWidth;
+          rowStep = 1 + (srcRect.width * cellWidth);
         }
         else
         {
           rotation = 0f;
           dst = px + (py * cellWidth);
-          a = 1;
-          // At 0 degrees it is a plain copy; b skips the rest of the destination row.
-          b = cellWidth - srcRect.width;
+          cellStep = 1;
+          // At 0 degrees it is a plain copy; rowStep skips the rest of the destination row.
+          rowStep = cellWidth - srcRect.width;
         }
         int src = srcRect.x + (srcRect.y * srcMap.cellWidth);
         for (int i = 0; i < srcRect.height; i++)
@@ -524,10 +524,10 @@ namespace FunTileCore
             Cell cell = Bits.GetCell(srcMap.m_map[src]);
             m_map[dst] = Bits.SetCell(cell.tile, cell.rotation + rotation);
             src++;
-            dst += a;
+            dst += cellStep;
           }
           src += srcMap.cellWidth - srcRect.width;
-          dst += b;
+          dst += rowStep;
         }
       }
       return true;
