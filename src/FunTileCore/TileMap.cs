@@ -197,8 +197,7 @@ namespace FunTileCore
     {
       if (x >= 0 && x < m_width && y >= 0 && y < m_height)
       {
-        ushort bits = m_map[x + (y * m_width)];
-        return Bits.GetCell(bits);
+        return Bits.GetCell(m_map[x + (y * m_width)]);
       }
       Debug.LogError("Get cell position invalid");
       return new Cell(TileData.TILE_EMPTY, 0f);
@@ -208,8 +207,7 @@ namespace FunTileCore
     {
       if (x >= 0 && x < m_width && y >= 0 && y < m_height)
       {
-        ushort bits = m_map[x + (y * m_width)];
-        return Bits.GetTile(bits);
+        return Bits.GetTile(m_map[x + (y * m_width)]);
       }
       Debug.LogError("Get tile position invalid");
       return TileData.TILE_EMPTY;
@@ -219,8 +217,7 @@ namespace FunTileCore
     {
       if (x >= 0 && x < m_width && y >= 0 && y < m_height)
       {
-        ushort bits = m_map[x + (y * m_width)];
-        return Bits.GetRotation(bits);
+        return Bits.GetRotation(m_map[x + (y * m_width)]);
       }
       Debug.LogError("Get rotation position invalid");
       return 0;
@@ -623,8 +620,7 @@ namespace FunTileCore
       //
       // Create bigger/smaller arrays etc
       //
-      int count = newWidth * newHeight;
-      ushort[] newMap = new ushort[count];
+      ushort[] newMap = new ushort[newWidth * newHeight];
       //
       // Copy as much as possible old data into new
       //
