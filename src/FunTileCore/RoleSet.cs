@@ -203,52 +203,52 @@ namespace FunTileCore
     /// </summary>
     public bool RefreshOrder(QuareVia.BoolLog log)
     {
-      bool deletedSome = false;
+      bool changed = false;
       bool[] exists = new bool[m_roles.Count];
       //
       // Remove sprites no longer in roles
       //
       for (int i = m_orders.Count - 1; i >= 0; i--)
       {
-        uint tile = m_orders[i];
-        if (tile >= exists.Length || !exists[tile])
+        uint id = m_orders[i];
+        if (id >= exists.Length || !exists[id])
         {
-          if (tile < exists.Length)
-            exists[tile] = true;
+          if (id < exists.Length)
+            exists[id] = true;
           // An id past the roles, a deleted role or a role whose sprite is null is dropped from
           // the order.
-          if (GetSprite(tile) == null)
+          if (GetSprite(id) == null)
           {
             if (log == QuareVia.BoolLog.ON)
             {
-              Debug.LogWarning("Role subsets role deleted: " + tile);
+              Debug.LogWarning("Role subsets role deleted: " + id);
             }
             m_orders.RemoveAt(i);
-            deletedSome = true;
+            changed = true;
           }
         }
         else
         {
           if (log == QuareVia.BoolLog.ON)
           {
-            Debug.LogError("Role order duplicate: " + tile);
+            Debug.LogError("Role order duplicate: " + id);
           }
           m_orders.RemoveAt(i);
-          deletedSome = true;
+          changed = true;
         }
       }
       //
-      // Add sprite references not in tile set
+      // Add sprite references not in order
       //
       for (uint i = 0; i < exists.Length; i++)
       {
         if (!exists[i] && m_roles[(int)i] != null)
         {
           m_orders.Add(i);
-          deletedSome = true;
+          changed = true;
         }
       }
-      return deletedSome;
+      return changed;
     }
   }
 
