@@ -34,7 +34,7 @@ namespace SpriteTile
 			{
 				var sprites = SpriteCache.SpritePool.TakeFrom(layers[i], m_container);
 
-				sprites.Set((Sprite)null, Tile.defaultMaterial, Color.white, layers[i], TILE_ORDER);
+				sprites.Set(null, Tile.defaultMaterial, Color.white, layers[i], TILE_ORDER);
 				sprites.Set(Vector3.zero, Vector3.zero, Vector3.one, QuareVia.BoolActive.INACTIVE);
 
 				m_caches[i] = sprites;
@@ -42,7 +42,7 @@ namespace SpriteTile
 
 			//Add the dynamic item
 			m_overlay = SpriteCache.SpritePool.TakeFrom(OVERLAY_LAYER, m_container);
-			m_overlay.Set((Sprite)null, Tile.defaultMaterial, Color.white, OVERLAY_LAYER, TILE_ORDER);
+			m_overlay.Set(null, Tile.defaultMaterial, Color.white, OVERLAY_LAYER, TILE_ORDER);
 			m_overlay.Set(Vector3.zero, Vector3.zero, Vector3.one, QuareVia.BoolActive.INACTIVE);
 		}
 
@@ -218,8 +218,8 @@ namespace SpriteTile
 		
 			m_viewSize = newViewSize;
 		    
-		    int mapSizeX = (int)m_layer.mapSize.x;
-		    int mapSizeY = (int)m_layer.mapSize.y;
+		    int mapSizeX = m_layer.mapSize.x;
+		    int mapSizeY = m_layer.mapSize.y;
 		    
 		    m_lastCamPos = new QuareVia.Int2(lowerLeftX, lowerLeftY);
 		    
@@ -285,17 +285,17 @@ namespace SpriteTile
 		        }
 		    }
 
-		    float spriteIterationY = (float)lowerLeftY;
+		    float spriteIterationY = lowerLeftY;
 		    // Cells are indexed by map coordinate modulo the view size, so a tile keeps the same
 		    // cell while scrolling. Mathf.Repeat keeps negative coordinates in range.
 		    QuareVia.Int2 spritePos = new QuareVia.Int2(0,
-		                        (int)Mathf.Repeat((float)lowerLeftY, (float)m_viewSize.y));
+		                        (int)Mathf.Repeat(lowerLeftY, m_viewSize.y));
 
 		    Vector3 worldTransform = Vector3.zero;
 		    for(int yy = lowerLeftY; yy < upperRightY; ++yy)
 		    {
-		        float spriteIterationX = (float)lowerLeftX;
-		        spritePos.x = (int)Mathf.Repeat((float)lowerLeftX, (float)m_viewSize.x);
+		        float spriteIterationX = lowerLeftX;
+		        spritePos.x = (int)Mathf.Repeat(lowerLeftX, m_viewSize.x);
 		        
 		        for(int xx= lowerLeftX; xx < upperRightX; ++xx)
 		        {            
@@ -366,8 +366,8 @@ namespace SpriteTile
             if(newLowerLeftX == m_lastCamPos.x && newLowerLeftY == m_lastCamPos.y)    
                 return;
     
-            int mapSizeX = (int)m_layer.mapSize.x;
-            int mapSizeY = (int)m_layer.mapSize.y;
+            int mapSizeX = m_layer.mapSize.x;
+            int mapSizeY = m_layer.mapSize.y;
     
             pLowerLeft.x = Mathf.Max(newLowerLeftX, 0);
             pLowerLeft.y = Mathf.Max(newLowerLeftY, 0);
@@ -383,7 +383,7 @@ namespace SpriteTile
 
 			//Update only the sprites that came onto the screen
             Vector3 worldTransform = Vector3.zero;
-            worldTransform.y = (float)newLowerLeftY;
+            worldTransform.y = newLowerLeftY;
             
             // The <= checks on the old lower edges mean those rows and columns are redrawn as well.
             // They count as new.
@@ -392,7 +392,7 @@ namespace SpriteTile
                 //Is this a row of sprites that was already on screen
                 bool yIsValid = (yy <= m_lastCamPos.y || yy >= oldTopY) ? false : true;
                 
-                worldTransform.x = (float)newLowerLeftX;
+                worldTransform.x = newLowerLeftX;
         
                 for(int xx = newLowerLeftX; xx <= topX; ++xx)
                 {
@@ -674,13 +674,13 @@ namespace SpriteTile
 			tileCameras = new TileCamera[cameras.Length];
 
 			// Create internal camera class
-			string magicString = string.Empty;
+			string camName = string.Empty;
 			// A single camera gets an empty name; with several, each is named by its index.
 			for(int i = 0; i < tileCameras.Length; ++i)
 			{
 				if (tileCameras.Length > 1)
-					magicString = "Camera " + i;
-				tileCameras[i] = new TileCamera(magicString, cameras[i], border);
+					camName = "Camera " + i;
+				tileCameras[i] = new TileCamera(camName, cameras[i], border);
 			}
 
 			cameraInitialized = true;
@@ -784,7 +784,7 @@ namespace SpriteTile
 			}
 
 			// Setup static members
-			TileStack tile = null;
+			TileStack levelStack;
 
 			// Clear first, keeping the cameras that SetCamera gave
 			if (s_loadedLevel != null)
@@ -799,13 +799,13 @@ namespace SpriteTile
 			s_loadedLevel = level;
 
 			// Initialize static tile components
-			tile = InitializeLevel();
+			levelStack = InitializeLevel();
 
 			// Fill member list (requires layers)
 			CacheSprites(false, false);
 
 			// Initialize role locations
-			InitializeRoles(tile);
+			InitializeRoles(levelStack);
 
 			// Update camera sprites on screen
 			UpdateScreenSprites();
@@ -813,7 +813,7 @@ namespace SpriteTile
 			// Force a camera update other wise we miss the 1st sprite update
 			ForceCameraUpdate();
 
-			return tile;
+			return levelStack;
 		}
 
 		/// <summary>
@@ -840,12 +840,12 @@ namespace SpriteTile
 		static TileStack InitializeLevel()
 		{
 			// Request Size
-			TileStack t = null;
+			TileStack levelStack;
 
 			// No map data, all edge
 			if (s_loadedLevel.blockWidth == 0 || s_loadedLevel.blockHeight == 0)
 			{
-				t = s_loadedLevel.tileStack;
+				levelStack = s_loadedLevel.tileStack;
 			}
 			// Fill edges
 			else
@@ -861,9 +861,9 @@ namespace SpriteTile
 				int mapHeight = s_loadedLevel.blockHeight + 2;
 
 				// Create a new tile stack
-				t = ScriptableObject.CreateInstance<TileStack>();
+				levelStack = ScriptableObject.CreateInstance<TileStack>();
 				// Name doesn't matter, this isn't official
-				t.InitializeStack(loadedStack, mapWidth * blockSize, mapHeight * blockSize);
+				levelStack.InitializeStack(loadedStack, mapWidth * blockSize, mapHeight * blockSize);
 
 				// Fill in the edge blocks
 				for (int x = 1; x < mapWidth - 1; ++x)
@@ -873,10 +873,10 @@ namespace SpriteTile
 
 					// Generate top edge
 					GetRandomEdge(out tileRect, out tileRotation);
-					SetLevelBlock(x, 0, tileRotation, tileRect, t);
+					SetLevelBlock(x, 0, tileRotation, tileRect, levelStack);
 
 					GetRandomEdge(out tileRect, out tileRotation);
-					SetLevelBlock(x, mapHeight - 1, tileRotation, tileRect, t);
+					SetLevelBlock(x, mapHeight - 1, tileRotation, tileRect, levelStack);
 				}
 
 				for (int y = 1; y < mapHeight - 1; ++y)
@@ -886,24 +886,24 @@ namespace SpriteTile
 
 					// Generate left edge
 					GetRandomEdge(out tileRect, out tileRotation);
-					SetLevelBlock(0, y, tileRotation, tileRect, t);
+					SetLevelBlock(0, y, tileRotation, tileRect, levelStack);
 
 					// Generate inner blocks
 					for (int x = 1; x < mapWidth - 1; ++x)
 					{
 						GetRandomTile(out tileRect, out tileRotation);
-						SetLevelBlock(x, y, tileRotation, tileRect, t);
+						SetLevelBlock(x, y, tileRotation, tileRect, levelStack);
 					}
 
 					// Generate right edge
 					GetRandomEdge(out tileRect, out tileRotation);
-					SetLevelBlock(mapWidth - 1, y, tileRotation, tileRect, t);
+					SetLevelBlock(mapWidth - 1, y, tileRotation, tileRect, levelStack);
 				}
 			}
 
-			tileLayer = new TileLayer(t, tileCameras, defaultScale, 0);
+			tileLayer = new TileLayer(levelStack, tileCameras, defaultScale, 0);
 
-			return t;
+			return levelStack;
 		}
 
 		/// <summary>
