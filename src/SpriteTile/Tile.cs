@@ -1102,7 +1102,7 @@ namespace SpriteTile
 		public static void DeleteTile(QuareVia.Int2 p, int layer)
 		{
 			// max tile number
-			SetTile(p, layer, 2047, 0);
+			SetTile(p, layer, TileData.TILE_EMPTY, 0);
 		}
 
 		// Set a tile
@@ -1118,7 +1118,7 @@ namespace SpriteTile
 		public static void DeleteTileBlock(Int2 p1, Int2 p2, int layer)
 		{
 			// max tile number
-			SetTileBlock(p1, p2, layer, 2047, 0);
+			SetTileBlock(p1, p2, layer, TileData.TILE_EMPTY, 0);
 		}
 
 		// Set all the tiles in a block

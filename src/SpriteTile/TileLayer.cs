@@ -320,7 +320,7 @@ namespace SpriteTile
 			// Write Default Memory	
             Int2 p2 = mapSize - Int2.ONE;
             for (int i = 0; i < m_mapDepth; ++i)
-				SetCellBlock(Int2.ZERO, p2, i, 2047u, 0f);   // Nothing
+				SetCellBlock(Int2.ZERO, p2, i, TileData.TILE_EMPTY, 0f);   // Nothing
 		}
 
 		// Clamp coordinates to map range, inclusive
