@@ -179,34 +179,34 @@ namespace SpriteTile
         {
             float rotation = left ? 90 : -90;
 
-            var data2 = new MapData( new Int2( mapSize.y, mapSize.x ), false );
+            var rotated = new MapData( new Int2( mapSize.y, mapSize.x ), false );
 
             // tx walks destination columns, one per source row, from the left edge for left and
             // from the right edge for right.
-            int tx = left ? 0 : data2.mapSize.x-1;
-            int ty = left ? 1 : -1;
+            int tx = left ? 0 : rotated.mapSize.x-1;
+            int txStep = left ? 1 : -1;
             for ( int y = 0; y < mapSize.y; ++y )
             {
                 // sxx walks destination rows, one per source column, from the last row upward for
                 // left and from row 0 downward for right.
-                int sxx = left ? data2.mapSize.y-1 : 0;
-                int sxy = left ? -1 : 1;
+                int sxx = left ? rotated.mapSize.y-1 : 0;
+                int sxxStep = left ? -1 : 1;
 
                 for ( int x = 0; x < mapSize.x; ++x )
                 {
-                    int dist = x + y * mapSize.x;
-                    int dist2 = tx + sxx * data2.mapSize.x;
+                    int sindex = x + y * mapSize.x;
+                    int dindex = tx + sxx * rotated.mapSize.x;
 
-                    MapItem tile = data[ dist ];
-                    data2.data[ dist2 ].Set( tile.tile, tile.GetRotation() + rotation );
+                    MapItem tile = data[ sindex ];
+                    rotated.data[ dindex ].Set( tile.tile, tile.GetRotation() + rotation );
 
-                    sxx += sxy;
+                    sxx += sxxStep;
                 }
                 
-                tx += ty;
+                tx += txStep;
             }
 
-            return data2;
+            return rotated;
         }
 
         public float GetRotation( Int2 p )
@@ -248,16 +248,16 @@ namespace SpriteTile
         /// </summary>
         public MapData GetBlock( Int2 p1, Int2 p2 )
         {
-            MapData data2 = new MapData( p2 - p1 + Int2.ONE, false );
+            MapData block = new MapData( p2 - p1 + Int2.ONE, false );
             int id = 0;
             for ( int y = p1.y; y <= p2.y; ++y )
             {
                 int index1 = p1.x + y * mapSize.x;
-                int index2 = (id++) * data2.mapSize.x;
-                Array.Copy( data, index1, data2.data, index2, data2.mapSize.x );
+                int index2 = (id++) * block.mapSize.x;
+                Array.Copy( data, index1, block.data, index2, block.mapSize.x );
             }
 
-            return data2;
+            return block;
         }
 
         /// <summary>
@@ -284,8 +284,8 @@ namespace SpriteTile
         public bool RemoveTile( short tile )
         {
             bool deleted = false;
-            int customTiles = data.Length;
-            for ( int i = 0; i < customTiles; ++i )
+            int cellCount = data.Length;
+            for ( int i = 0; i < cellCount; ++i )
             {
                 if ( data[ i ].tile == tile )
                 {
@@ -306,8 +306,8 @@ namespace SpriteTile
 
         public void DeleteSpriteSetTiles()
         {
-            int customTiles = data.Length;
-            for ( int i = 0; i < customTiles; ++i )
+            int cellCount = data.Length;
+            for ( int i = 0; i < cellCount; ++i )
             {
                 data[ i ].tile = -1;
             }
