@@ -97,7 +97,7 @@ namespace QuareVia
 		{
 			get
 			{
-				return (!(s_instance != null)) ? StackMode.NONE : s_instance.m_lastMode;
+				return s_instance == null ? StackMode.NONE : s_instance.m_lastMode;
 			}
 		}
 
@@ -364,8 +364,7 @@ namespace QuareVia
 				// PopPopup.
 				if (s_instance.m_popupStack.Count > 0)
 				{
-					PopupModel popupModel = s_instance.m_popupStack.Peek();
-					popupModel.Hide();
+					s_instance.m_popupStack.Peek().Hide();
 				}
 				s_instance.m_popupStack.Push(popup);
 				popup.Show();
@@ -384,13 +383,11 @@ namespace QuareVia
 			}
 			else
 			{
-				PopupModel popupModel = s_instance.m_popupStack.Peek();
-				popupModel.Hide();
+				s_instance.m_popupStack.Peek().Hide();
 				s_instance.m_popupStack.Pop();
 				if (s_instance.m_popupStack.Count > 0)
 				{
-					PopupModel popupModel2 = s_instance.m_popupStack.Peek();
-					popupModel2.Show();
+					s_instance.m_popupStack.Peek().Show();
 				}
 			}
 		}
