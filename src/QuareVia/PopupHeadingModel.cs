@@ -34,12 +34,12 @@ namespace QuareVia
 		{
 			if (string.IsNullOrEmpty(heading))
 			{
-				base.gameObject.SetActive(false);
+				gameObject.SetActive(false);
 				Debug.LogError("Popup header text missing");
 			}
 			else if (m_exitButton == null)
 			{
-				base.gameObject.SetActive(false);
+				gameObject.SetActive(false);
 				Debug.LogError("Popup exit button missing: " + heading);
 			}
 			else

@@ -16,7 +16,7 @@ namespace QuareVia
 			// An empty heading hides the heading object instead of showing blank text.
 			if (string.IsNullOrEmpty(heading))
 			{
-				base.gameObject.SetActive(false);
+				gameObject.SetActive(false);
 				Debug.LogError("Scene header text missing");
 			}
 			else
