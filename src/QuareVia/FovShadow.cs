@@ -85,14 +85,14 @@ namespace QuareVia
       m_SetVisible(center, new VisibleState(1f, false));
       // Each pair of calls covers one diagonal quadrant, swapping which axis is the row and which
       // the column, so the eight calls cover all octants.
-      CastOctant(1, 1.0f, 0.0f, 0, Int2.DOWN_LEFT.x, Int2.DOWN_LEFT.y, 0);
-      CastOctant(1, 1.0f, 0.0f, Int2.DOWN_LEFT.x, 0, 0, Int2.DOWN_LEFT.y);
-      CastOctant(1, 1.0f, 0.0f, 0, Int2.DOWN_RIGHT.x, Int2.DOWN_RIGHT.y, 0);
-      CastOctant(1, 1.0f, 0.0f, Int2.DOWN_RIGHT.x, 0, 0, Int2.DOWN_RIGHT.y);
-      CastOctant(1, 1.0f, 0.0f, 0, Int2.UP_RIGHT.x, Int2.UP_RIGHT.y, 0);
-      CastOctant(1, 1.0f, 0.0f, Int2.UP_RIGHT.x, 0, 0, Int2.UP_RIGHT.y);
-      CastOctant(1, 1.0f, 0.0f, 0, Int2.UP_LEFT.x, Int2.UP_LEFT.y, 0);
-      CastOctant(1, 1.0f, 0.0f, Int2.UP_LEFT.x, 0, 0, Int2.UP_LEFT.y);
+      CastOctant(1, 1.0f, 0.0f, 0, -1, -1, 0);
+      CastOctant(1, 1.0f, 0.0f, -1, 0, 0, -1);
+      CastOctant(1, 1.0f, 0.0f, 0, 1, -1, 0);
+      CastOctant(1, 1.0f, 0.0f, 1, 0, 0, -1);
+      CastOctant(1, 1.0f, 0.0f, 0, 1, 1, 0);
+      CastOctant(1, 1.0f, 0.0f, 1, 0, 0, 1);
+      CastOctant(1, 1.0f, 0.0f, 0, -1, 1, 0);
+      CastOctant(1, 1.0f, 0.0f, -1, 0, 0, 1);
     }
 
     /// <summary>
