@@ -33,7 +33,7 @@ public class SceneManager : MonoBehaviour
 			else
 			{
 				SpriteTile.LayerTile drawTile = new SpriteTile.LayerTile();
-				drawTile.sprite = Object.Instantiate( tileData.sprite ) as Sprite;
+				drawTile.sprite = Object.Instantiate( tileData.sprite );
 				drawTile.opaque = tileData.useNonTransparent;
 				drawTile.collider = tileData.useCollider;
 				tileList[ xI ] = drawTile;
