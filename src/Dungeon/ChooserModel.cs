@@ -247,7 +247,7 @@ namespace Dungeon
             }
             else
             {
-                m_detailModel.Initialize((string)null);
+                m_detailModel.Initialize(null);
                 m_acceptInput.targetInteractable = false;
             }
         }

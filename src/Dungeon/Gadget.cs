@@ -83,7 +83,7 @@ namespace Dungeon
 				if ( canDegrade && m_degradation > 0 ) {
 					// With degradation 5 of 20 and a cost of 200: 0.25 * 0.75 * 200 = 37.5,
 					// rounded to 38.
-					float degrade = ((float)m_degradation) / ((float)m_data.durability);
+					float degrade = (float)m_degradation / m_data.durability;
 					return (int)(degrade * FULL_REPAIR_COST * fullGadgetCost + 0.5f);
 				}
 				// Asking for a cost when there is nothing to repair logs an error and yields 0.
