@@ -520,16 +520,16 @@ namespace Dungeon
     // handle animation event callback from attached model implementation
     protected virtual void HandleAnimationEvent(string eventName)
     {
-      if ( eventName == "Step" ) {
+      if ( eventName == AnimationModel.STEP_EVENT ) {
         HandleStep();
       }
-      else if ( eventName == "AttackStart" ) {
+      else if ( eventName == AnimationModel.ATTACK_START_EVENT ) {
         HandleAttackStart();
       }
-      else if ( eventName == "AttackPeak" ) {
+      else if ( eventName == AnimationModel.ATTACK_PEAK_EVENT ) {
         HandleAttackPeak();
       }
-      else if ( eventName == "AttackEnd" ) {
+      else if ( eventName == AnimationModel.ATTACK_END_EVENT ) {
         HandleAttackEnd();
       }
     }

@@ -178,7 +178,7 @@ namespace Dungeon
                 }
                 if (m_closed)
                 {
-                    Tile.SetColliderBlock(minP, maxP, 15, true);
+                    Tile.SetColliderBlock(minP, maxP, GameScene.DOOR_COLLIDER_DEPTH, true);
                 }
 
                 s_doors.Add(this);
@@ -202,7 +202,7 @@ namespace Dungeon
                 // Only closed doors blocked tiles, so an opened door has nothing to clear here.
                 if (m_closed)
                 {
-                    Tile.SetColliderBlock(minP, maxP, 15, false);
+                    Tile.SetColliderBlock(minP, maxP, GameScene.DOOR_COLLIDER_DEPTH, false);
                 }
 
                 s_doors.Remove(this);
@@ -296,7 +296,7 @@ namespace Dungeon
                     minP -= m_dir;
                     maxP += m_dir;
                 }
-                Tile.SetColliderBlock(minP, maxP, 15, false);
+                Tile.SetColliderBlock(minP, maxP, GameScene.DOOR_COLLIDER_DEPTH, false);
                 m_closed = false;
                 MasterAudio.PlaySoundAndForget("DoorOpen");
             }
