@@ -210,8 +210,6 @@ namespace Dungeon
     // runs per-frame updates of character to determine if anything is happening
     protected bool CheckUpdating(bool updating)
     {
-      const bool yes = true;
-
       // The caller's flag seeds the result; each active process below can only turn it on, never
       // off.
       m_updating = updating;
@@ -229,14 +227,13 @@ namespace Dungeon
 
       // move to next queued anim if its time
       if ( m_hitAnim == null && m_hitAnims.Count > 0 ) {
-        HitAnim.Data data = m_hitAnims.Dequeue();
-        m_hitAnim = HitAnim.Create(data);
-        m_updating |= yes;
+        m_hitAnim = HitAnim.Create(m_hitAnims.Dequeue());
+        m_updating = true;
       }
 
       // something is happening when there's a target to damage
       if ( m_attackTarget != null ) {
-        m_updating |= yes;
+        m_updating = true;
       }
 
       // process assault audio
@@ -246,13 +243,13 @@ namespace Dungeon
           m_assaultAudio = null;
         }
         else {
-          m_updating |= yes;
+          m_updating = true;
         }
       }
 
       // process assault effect
       if ( m_assaultEffect != null && EffectAnim.UpdateCheck(ref m_assaultEffect) ) {
-        m_updating |= yes;
+        m_updating = true;
       }
 
       // animate moves while not being destroyed
@@ -358,8 +355,7 @@ namespace Dungeon
 
         // queue up damage hit animation if needed
         if ( finalDamage > 0 ) {
-          AspectInfo aspect = AspectInfo.GetInfo(kind);
-          QueueHit(aspect, -finalDamage);
+          QueueHit(AspectInfo.GetInfo(kind), -finalDamage);
         }
       }
 
@@ -684,8 +680,7 @@ namespace Dungeon
     protected void QueueHeart(int points)
     {
       // add event to be processed
-      Sprite healSprite = GameScene.instance.healIcon;
-      m_hitAnims.Enqueue(new HitAnim.Data(mapPosition, points, Color.white, Color.black, healSprite));
+      m_hitAnims.Enqueue(new HitAnim.Data(mapPosition, points, Color.white, Color.black, GameScene.instance.healIcon));
 
       // start animating the queue
       if ( m_hitAnim == null ) {
@@ -706,8 +701,7 @@ namespace Dungeon
         info = CachedHeartInfo();
         Debug.LogWarning("Hit aspect null");
       }
-      HitAnim.Data data = new HitAnim.Data(mapPosition, points, info);
-      m_hitAnims.Enqueue(data);
+      m_hitAnims.Enqueue(new HitAnim.Data(mapPosition, points, info));
 
       // start animating the queue
       if ( m_hitAnim == null ) {

@@ -242,8 +242,7 @@ namespace Dungeon
                 m_detailModel.Initialize(m_player.level, m_player.GetAttributes(), plunderSelected.slotInterface);
                 // In SELECT mode the item must be usable at the player's level; DELETE ignores
                 // level.
-                bool needLevel = m_mode != Mode.SELECT || plunderSelected.slotInterface.IsSlotAvailable(m_player.level);
-                m_acceptInput.targetInteractable = needLevel;
+                m_acceptInput.targetInteractable = m_mode != Mode.SELECT || plunderSelected.slotInterface.IsSlotAvailable(m_player.level);
             }
             else
             {

@@ -129,8 +129,7 @@ namespace Dungeon
 							}
 						}
 					}
-					SlotValueData data = new SlotValueData( info.iconSprite, sum.ToString() );
-					output.Add(data);
+					output.Add(new SlotValueData( info.iconSprite, sum.ToString() ));
 				}
 			}
 			return output;
@@ -188,8 +187,7 @@ namespace Dungeon
 							}
 						}
 					}
-					SlotValueData data = new SlotValueData( info.iconSprite, sum.ToString() );
-					output.Add(data);
+					output.Add(new SlotValueData( info.iconSprite, sum.ToString() ));
 				}
 			}
 			return output;
