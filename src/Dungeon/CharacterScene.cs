@@ -273,8 +273,8 @@ namespace Dungeon {
             {
                 VocationData vocation = GetVocation();
 
-                GameSave controlSave = Master.instance.GetVocationSave(vocation);
-                if (controlSave != null)
+                GameSave vocationSave = Master.instance.GetVocationSave(vocation);
+                if (vocationSave != null)
                 {
                     // Overwrite prompt
                     m_overwritePopup.Initialize(
@@ -342,8 +342,8 @@ namespace Dungeon {
                 {
                     VocationData vocation = GetVocation();
 
-                    GameSave controlSave = Master.instance.GetVocationSave(vocation);
-                    if (controlSave != null)
+                    GameSave vocationSave = Master.instance.GetVocationSave(vocation);
+                    if (vocationSave != null)
                     {
                         // Overwrite prompt
                         m_overwritePopup.Initialize(
