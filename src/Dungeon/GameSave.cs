@@ -33,8 +33,8 @@ namespace Dungeon
 		{
 			GameSave save = new GameSave();
 
-			int levelMin;
-			int exp = VocationData.GetExperienceFromLevel(level, out levelMin);
+			int nextExp;
+			int exp = VocationData.GetExperienceFromLevel(level, out nextExp);
 
 			List<PlunderSave> equipment = vocation.InitialEquipmentSave();
 			// Gold is saved as an extra treasure item alongside the vocation's starting equipment.
@@ -185,13 +185,13 @@ namespace Dungeon
 					xmlParse = xmlNode as XmlElement;
 				}
 
-				DungeonSave academy = DungeonSave.ParseXml(xmlParse);
-				if (academy == null)
+				DungeonSave dungeon = DungeonSave.ParseXml(xmlParse);
+				if (dungeon == null)
 				{
 					return null;
 				}
 
-				save.dungeons.Add(academy);
+				save.dungeons.Add(dungeon);
 			}
 
 			return save;
@@ -212,13 +212,13 @@ namespace Dungeon
 			}
 
 			// find last complete academy level
-			bool isNotComplete = true;
+			bool isComplete = true;
 			int i = 0;
 			for (; i < ACADEMY_DUNGEON_COUNT; i++)
 			{
 				if (academy[i] < 1)
 				{
-					isNotComplete = false;
+					isComplete = false;
 					graduated = false;
 					break;
 				}
@@ -236,7 +236,7 @@ namespace Dungeon
 			}
 
 			hasDiploma = graduated;
-			return isNotComplete;
+			return isComplete;
 		}
 
 		// intended to be called on diploma step
