@@ -409,7 +409,7 @@ namespace Dungeon
                 }
                 InterfaceStack.TutorialActorUpdate(m_activePlayer);
                 // Get campaign save
-                bool campaignSave = false;
+                bool campaignSave;
                 // Until the academy save is complete the player always gets at least the academy
                 // number of potions. The campaign flag is read but not used here.
                 if (!Master.instance.IsAcademySaveComplete(out campaignSave))
@@ -468,12 +468,12 @@ namespace Dungeon
                 // No further processing possible
                 return;
             }
-            int enabled = 0;
-            int hasMove = 0;
-            Piece.UpdateAll(m_activePlayer, min, max, out enabled, out hasMove);
+            int updating;
+            int destroyed;
+            Piece.UpdateAll(m_activePlayer, min, max, out updating, out destroyed);
             // While any piece is acting, a zero move holds the player in place, and popups are
             // deferred so they never open in the middle of a reaction.
-            if (enabled > 0)
+            if (updating > 0)
             {
                 // Pause player movement until pieces react
                 m_activePlayer.DoMoveAction(Int2.ZERO);
@@ -584,7 +584,7 @@ namespace Dungeon
             // A zero or negative maximum gives a fraction of 0, so the flash goes to full strength
             // instead of dividing by zero. Example: 30 of 100 gives 0.3, so the flash starts at
             // 0.7.
-            float hitFraction = (hitPointsMax > 0 ? (float)hitPoints / (float)hitPointsMax : 0);
+            float hitFraction = (hitPointsMax > 0 ? (float)hitPoints / hitPointsMax : 0);
 
             // Above half health both stay 0, which hides the flash at once.
             float current = 0;
