@@ -129,7 +129,7 @@ namespace Dungeon
 
         public static HitAnim Create(Data data)
         {
-            GameObject go = MonoBehaviour.Instantiate(Master.instance.hitPrefab, new Vector3(data.pos.x, data.pos.y, 0), Quaternion.Euler(Vector3.zero)) as GameObject;
+            GameObject go = MonoBehaviour.Instantiate(Master.instance.hitPrefab, new Vector3(data.pos.x, data.pos.y, 0), Quaternion.Euler(Vector3.zero));
             HitAnim hitAnim = go.GetComponent<HitAnim>();
             hitAnim.SetVisual(data);
             return hitAnim;

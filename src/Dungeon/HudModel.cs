@@ -56,19 +56,19 @@ namespace Dungeon
             }
             // Health bar width is the hit point fraction, e.g. 30/40 gives 0.75; hitPointsMax of
             // zero would give a non-finite scale.
-            float heartPercent = (float)m_player.hitPoints / (float)m_player.hitPointsMax;
+            float heartPercent = (float)m_player.hitPoints / m_player.hitPointsMax;
             m_heartBar.rectTransform.localScale = new Vector3(heartPercent, 1, 1);
             m_heartText.text = m_player.hitPoints + "/" + m_player.hitPointsMax;
 
             int nextExp;
-            int level =  VocationData.GetExperienceFromLevel(m_player.level, out nextExp);
+            int levelExp =  VocationData.GetExperienceFromLevel(m_player.level, out nextExp);
             float expPercent; 
             string levelText = "Level " + m_player.level;
             if (nextExp > 0)
             {
                 // Progress within the current level, e.g. level start 100, next 200, experience
                 // 150 gives 0.5.
-                expPercent = ((float)(m_player.experience - level)) / ((float)(nextExp - level));
+                expPercent = (float)(m_player.experience - levelExp) / (nextExp - levelExp);
             }
             else
             {

@@ -171,10 +171,10 @@ namespace Dungeon
 				RoleLocation location = remaining[index];
 				remaining.RemoveAt(index);
 
-				if (monsters[i] is Dungeon.MonsterInterface)
+				if (monsters[i] is MonsterInterface)
 				{
 					Monster monster = new Monster();
-					monster.InitializeMonster(location, monsters[i] as Dungeon.MonsterInterface);
+					monster.InitializeMonster(location, monsters[i] as MonsterInterface);
 					monster.ListAdd();
 				}
 				else
@@ -184,11 +184,11 @@ namespace Dungeon
 			}
 		}
 
-		protected void InitializeMonster(RoleLocation location, Dungeon.MonsterInterface info)
+		protected void InitializeMonster(RoleLocation location, MonsterInterface info)
 		{
 			m_monsterInterface = info;
 
-			Dungeon.MonsterData monsterData = info.data;
+			MonsterData monsterData = info.data;
 			m_moveRadius = monsterData.radius;
 
 			m_attributes = monsterData.GetTraits();
@@ -322,7 +322,7 @@ namespace Dungeon
 		{
 			base.ReadyDestruction();
 
-			Dungeon.Plunder drop = m_monsterInterface.data.GetDrop();
+			Plunder drop = m_monsterInterface.data.GetDrop();
 			// Tutorials see the drop only when it was actually placed on the map; otherwise they
 			// get null.
 			if (drop != null && !Drop.CreateInstance(mapPosition, drop))
@@ -633,7 +633,7 @@ namespace Dungeon
 			{
 				// Fill is the fraction of hit points left, e.g. 15 of 20 gives 0.75.
 				m_statBar = StatBar.Acquire(new Vector3(0, 0.6f, 0), color, renderParent);
-				m_statBar.SetFill((float)hitPoints / (float)hitPointsMax);
+				m_statBar.SetFill((float)hitPoints / hitPointsMax);
 			}
 			else
 			{
@@ -645,7 +645,7 @@ namespace Dungeon
 			// Does nothing while the bar is hidden.
 			if (m_statBar != null)
 			{
-				m_statBar.SetFill((float)hitPoints / (float)hitPointsMax);
+				m_statBar.SetFill((float)hitPoints / hitPointsMax);
 			}
 		}
 		private void HideStatBar()
