@@ -41,7 +41,7 @@ namespace Dungeon
                 InitializeOne(message, null, Color.green, "View Skills", Close.NO);
             }
             // The max-level label shows from level 10 upward.
-            m_maxLevel.enabled = player.level >= 10;
+            m_maxLevel.enabled = player.level >= Player.PLAYER_LEVEL_MAX;
         }
 
         /// <summary>
