@@ -55,7 +55,7 @@ namespace Dungeon
         /// <summary>
         /// Bit mask tested against each cell's colliders to decide whether that cell blocks sight.
         /// </summary>
-        private ushort m_sightMask = 32784;
+        private ushort m_sightMask = GameScene.WALL_COLLIDER_MASK | GameScene.DOOR_COLLIDER_MASK;
 
         private List<Int2> m_blockedPos = new List<Int2>();
         private Dictionary<Int2, FovShadow.VisibleState> m_visitedPos = new Dictionary<Int2, FovShadow.VisibleState>();
@@ -218,36 +218,36 @@ namespace Dungeon
             Int2 at;
             Color background = Color.white;
 
-            FovShadow.ColliderDelegate collider = delegate(Int2 at1)
+            FovShadow.ColliderDelegate collider = delegate(Int2 cell)
             {
-                return (Tile.GetColliders(at1) & m_sightMask) != 0;
+                return (Tile.GetColliders(cell) & m_sightMask) != 0;
             };
-            FovShadow.VisibleDelegate visible = delegate(Int2 at1, FovShadow.VisibleState state)
+            FovShadow.VisibleDelegate visible = delegate(Int2 cell, FovShadow.VisibleState state)
             {
                 // A cell can be reported more than once; only the first report updates the sets,
                 // the minimap and the overlay.
-                if (!m_visiblePos.ContainsKey(at1))
+                if (!m_visiblePos.ContainsKey(cell))
                 {
-                    m_visiblePos.Add(at1, state);
+                    m_visiblePos.Add(cell, state);
                     // A cell that was visited is never in m_blockedPos, so only one of the two
                     // lists needs clearing.
-                    if (m_visitedPos.ContainsKey(at1))
+                    if (m_visitedPos.ContainsKey(cell))
                     {
-                        m_visitedPos.Remove(at1);
+                        m_visitedPos.Remove(cell);
                     }
                     else
                     {
-                        m_blockedPos.Remove(at1);
+                        m_blockedPos.Remove(cell);
                     }
 
                     // House Rule:
                     //  Simply wall:        White
                     //  Removable wall:     Gray (doesn't block sight in long run)
-                    Color miniColor = (Tile.GetColliders(at1) & 16) != 0 ? Color.white : Color.gray;
-                    GameScene.instance.miniMap.SetVisitedCell(at1.x, at1.y, miniColor);
+                    Color miniColor = (Tile.GetColliders(cell) & GameScene.WALL_COLLIDER_MASK) != 0 ? Color.white : Color.gray;
+                    GameScene.instance.miniMap.SetVisitedCell(cell.x, cell.y, miniColor);
 
                     // Uncover all cloaked
-                    mainLayer.SetOverlay(at1.x, at1.y, 2047u, 0, Color.clear);
+                    mainLayer.SetOverlay(cell.x, cell.y, TileData.TILE_EMPTY, 0, Color.clear);
                 }
             };
 
@@ -270,7 +270,7 @@ namespace Dungeon
                         m_blockedPos.Add(at);
                     }
                     // Cover cloaked
-                    mainLayer.SetOverlay(at.x, at.y, 4u, 0, background);
+                    mainLayer.SetOverlay(at.x, at.y, GameScene.FILLER_TILE, 0, background);
                 }
             }
 
