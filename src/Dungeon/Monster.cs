@@ -592,8 +592,8 @@ namespace Dungeon
 						// ignore first visit since it is current position
 						if (nextVisit.pos != m_mapPos)
 						{
-							// After the loop, m_moveDir points from the last step that fit the 1.5
-							// budget to the step before it. StartMove uses it.
+							// After the loop, m_moveDir points from the step before the last step that
+							// fit the 1.5 budget to that step. StartMove uses it.
 							m_moveDir = nextVisit.pos - currentVisit.pos;
 							pathCost += nextVisit.cost;
 							currentVisit = nextVisit;
