@@ -197,7 +197,7 @@ namespace Dungeon
             if (slotObj != null && (anyReset || reset == BoolReset.RESET)) {
                 // Common items are always shown; rare ones only once owned in the folio.
                 if (!slotObj.slotScarce || Master.instance.CheckFolioPlunder(slotObj)) {
-                    m_detailModel.Initialize(0, (Attributes)null, slotObj);
+                    m_detailModel.Initialize(0, null, slotObj);
                 } else {
                     SlotDetail detailUnknown = new SlotDetail("UNKNOWN NAME");
                     detailUnknown.SetParagraph("No information", Color.white);

@@ -51,7 +51,7 @@ namespace Dungeon
 				m_mapPos = location.position;
 				m_role = role;
 				m_rotation = location.rotation;
-				m_spritePos = new Vector3((float)m_mapPos.x, (float)m_mapPos.y, 0.0f);
+				m_spritePos = new Vector3(m_mapPos.x, m_mapPos.y, 0.0f);
 
 				// Sprite name combines the role name with map coordinates, such as "Torch 3/7".
 				m_spriteCache = SpriteCache.SpritePool.TakeFrom(m_role.baseName + " " + m_mapPos.x + "/" + m_mapPos.y, s_lightContainer);

@@ -70,7 +70,7 @@ public class ScrollData : ScriptableObject, SlotInterface {
         // A scroll with no base uses never adds refill cost.
         if (m_baseUses < 1) return 0;
         // Rounded half up: a maximum damage of 8, a cost of 0.25 and 3 uses gives 6.5, then 6.
-        return (int)((float)m_projectile.damage.damageMax * m_damageCost * uses + 0.5f); }
+        return (int)(m_projectile.damage.damageMax * m_damageCost * uses + 0.5f); }
 
     // PRIVATE //
     string                              SlotInterface.name                      => name;
