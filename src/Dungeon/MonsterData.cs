@@ -609,7 +609,7 @@ namespace Dungeon
       ArachnidModel model = Instantiate(m_modelPrefab);
       model.SetSkin(m_spriteSkin);
       // Arachnids draw on the "Small" layer, while bipeds use "Medium".
-      model.SetLayer("Small");
+      model.SetLayer(MonsterData.MONSTER_SMALL_LAYER);
       return model;
     }
 
@@ -668,7 +668,7 @@ namespace Dungeon
     {
       BipedModel model = Instantiate(m_modelPrefab);
       model.SetSkin(m_spriteSkin);
-      model.SetLayer("Medium");
+      model.SetLayer(MonsterData.MONSTER_MEDIUM_LAYER);
       return model;
     }
 

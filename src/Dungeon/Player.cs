@@ -150,7 +150,7 @@ namespace Dungeon
         {
             // An empty or null saved name falls back to this default, so the saved name is never
             // empty once the hero is created.
-            m_playerName = !string.IsNullOrEmpty(save.playerName) ? save.playerName : "Hobart the Loser";
+            m_playerName = !string.IsNullOrEmpty(save.playerName) ? save.playerName : PlayerSave.PLAYER_NAME_DEFAULT;
             m_lineage = LineageData.GetLineage(save.lineage);
             // Enum.Parse throws on a saved sex or hand string that does not match a member name,
             // so saves must hold the exact ToString text written by GetSave.

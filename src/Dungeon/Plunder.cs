@@ -173,7 +173,7 @@ namespace Dungeon
             if (sprite != null)
             {
                 SpriteCache cache = SpriteCache.SpritePool.TakeFrom(sprite.name, parent);
-                cache.Set(sprite, SpriteTile.Tile.defaultMaterial, Color.white, "Drop", 2);
+                cache.Set(sprite, SpriteTile.Tile.defaultMaterial, Color.white, Drop.DROP_LAYER, Drop.DROP_PLUNDER_ORDER);
                 return cache;
             }
             return null;

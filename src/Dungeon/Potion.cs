@@ -42,7 +42,7 @@ namespace Dungeon
         public static void SetupFactory()
         {
             s_resources = new PlunderResource<Potion, PotionData>(
-                Factory, "Dungeon/Plunders/Potions");
+                Factory, PotionData.RESOURCE_FOLDER);
 
             // attach factory to plunder
             AddFactory(typeof(Potion), typeof(PotionData), s_resources);

@@ -62,10 +62,10 @@ namespace Dungeon
             m_refills.Clear();
 
             // Only one use of potion can be refilled at a time
-            if (selectedPotion != null && selectedPotion.uses < 20)
+            if (selectedPotion != null && selectedPotion.uses < Potion.USES_MAX)
             {
                 // Add maximum displayed
-                AddPotion(selectedPotion, 20 - selectedPotion.uses);
+                AddPotion(selectedPotion, Potion.USES_MAX - selectedPotion.uses);
 
                 // Try add lescer paces next
                 if (selectedPotion.uses < 10)

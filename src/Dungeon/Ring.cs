@@ -30,7 +30,7 @@ namespace Dungeon
         public static void SetupFactory()
         {
             s_resources = new PlunderResource<Ring, RingData>(
-                Factory, "Dungeon/Plunders/Rings");
+                Factory, RingData.RESOURCE_FOLDER);
 
             // attach factory to plunder
             AddFactory(typeof(Ring), typeof(RingData), s_resources);
