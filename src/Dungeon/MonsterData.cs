@@ -110,7 +110,7 @@ namespace Dungeon
 				return 0;
 
 			int hitPointScale = Master.instance.hitPointScale;
-			int baseDamage = 0;
+			int rollCount = 0;
 			int resultDamage = 0;
 
 			// MAX criticals skip rolling and deal the full die maximum. Example: 3 rolls of a d6
@@ -139,7 +139,7 @@ namespace Dungeon
 				//simply 5x maximum damage.
 
 				//Get the base damage role counts
-				baseDamage = m_damageRolls;
+				rollCount = m_damageRolls;
 
 				//If the hit is critical, change roll count accordingly
 				if(hit == Thing.BoolHit.CRITICAL) 
@@ -152,18 +152,18 @@ namespace Dungeon
 					} 
 					else if(m_critcalCalc == CriticalCalc.MULTIPLY) 
 					{
-						baseDamage *= m_critcalValue;
+						rollCount *= m_critcalValue;
 					} 
 					else 
 					{
-						baseDamage += m_critcalValue;
+						rollCount += m_critcalValue;
 					}
 				}
 
 				//Factor the skill into the roll counts (again a multiple)
 				if(skill != null && skill.damageMultiply > 0)
 				{
-					baseDamage *= skill.damageMultiply;
+					rollCount *= skill.damageMultiply;
 				}
 
 				//We can't do partial damage!
@@ -172,7 +172,7 @@ namespace Dungeon
 				int damageMax = Mathf.Max(hitPointScale, (m_damageDie * hitPointScale * damagePercent) / 100);
 				
 				// With zero rolls the loop never runs and only the boost bonus, if any, is added.
-				for(int i = 0; i < baseDamage; i++)
+				for(int i = 0; i < rollCount; i++)
 				{
 					// The int overload of Random.Range excludes its upper bound, so the +1 is
 					// needed to reach damageMax.

@@ -472,8 +472,8 @@ namespace Dungeon
         protected override void HandleStep()
         {
             // get the boot and check if selected:
-            int rank;
-            Plunder boot = inventory.GetSlotSelection(SlotData.Kind.BOOT, out rank);
+            int selections;
+            Plunder boot = inventory.GetSlotSelection(SlotData.Kind.BOOT, out selections);
             string clip = "ClothStep";
             // The step sound defaults to cloth when no boot is worn or the boot slot holds
             // something that is not a Boot.
@@ -495,12 +495,12 @@ namespace Dungeon
             base.QueueHit(info, points);
 
             // get the gadgets:
-            int rank;
-            Gadget helmet = inventory.GetSlotSelection(SlotData.Kind.HELMET, out rank) as Gadget;
-            Gadget armor = inventory.GetSlotSelection(SlotData.Kind.ARMOR, out rank) as Gadget;
-            Gadget boot = inventory.GetSlotSelection(SlotData.Kind.BOOT, out rank) as Gadget;
-            Gadget primary = inventory.GetSlotSelection(SlotData.Kind.PRIMARY, out rank) as Gadget;
-            Gadget offHand = inventory.GetSlotSelection(SlotData.Kind.OFF_HAND, out rank) as Gadget;
+            int selections;
+            Gadget helmet = inventory.GetSlotSelection(SlotData.Kind.HELMET, out selections) as Gadget;
+            Gadget armor = inventory.GetSlotSelection(SlotData.Kind.ARMOR, out selections) as Gadget;
+            Gadget boot = inventory.GetSlotSelection(SlotData.Kind.BOOT, out selections) as Gadget;
+            Gadget primary = inventory.GetSlotSelection(SlotData.Kind.PRIMARY, out selections) as Gadget;
+            Gadget offHand = inventory.GetSlotSelection(SlotData.Kind.OFF_HAND, out selections) as Gadget;
 
             // accumulate the total potential from selected gadgets:
             int total = 0;
@@ -681,9 +681,9 @@ namespace Dungeon
             {
                 // check the missing amount and the percentage available for cut in favore:
                 healPercent = Mathf.Clamp(healPercent, 1, 100);
-                int peralpha = POTION_HEAL_MIN * Master.instance.hitPointScale;
+                int healMin = POTION_HEAL_MIN * Master.instance.hitPointScale;
                 int available = hitPointsMax * healPercent / 100;
-                available = Mathf.Max(available, peralpha);
+                available = Mathf.Max(available, healMin);
                 // The heal never goes above the missing points, so hit points end at the maximum
                 // at most.
                 available = Mathf.Min(available, hitPointsMax - hitPoints);
@@ -714,32 +714,32 @@ namespace Dungeon
             m_bipedModel.SetLineage(m_lineage.spriteLineage, m_sex);
 
             // get and set helmet:
-            int rank;
-            Helmet helmet = inventory.GetSlotSelection(SlotData.Kind.HELMET, out rank) as Helmet;
+            int selections;
+            Helmet helmet = inventory.GetSlotSelection(SlotData.Kind.HELMET, out selections) as Helmet;
             if(helmet != null)
             {
                 m_bipedModel.SetHelmet(helmet.bipedSprites);
             }
 
             // get and set armor:
-            Armor armor = inventory.GetSlotSelection(SlotData.Kind.ARMOR, out rank) as Armor;
+            Armor armor = inventory.GetSlotSelection(SlotData.Kind.ARMOR, out selections) as Armor;
             // Without armor or boots the lineage's own body and leg sprites are shown. Helmet and
             // weapons have no fallback, so any earlier sprites stay.
             m_bipedModel.SetArmor(armor != null ? armor.bipedSprites : m_lineage.spriteBody, m_sex);
 
             // get and set boot:
-            Boot boot = inventory.GetSlotSelection(SlotData.Kind.BOOT, out rank) as Boot;
+            Boot boot = inventory.GetSlotSelection(SlotData.Kind.BOOT, out selections) as Boot;
             m_bipedModel.SetBoot(boot != null ? boot.bipedSprites : m_lineage.spriteLegs);
 
             // get and set primary:
-            Primary primary = inventory.GetSlotSelection(SlotData.Kind.PRIMARY, out rank) as Primary;
+            Primary primary = inventory.GetSlotSelection(SlotData.Kind.PRIMARY, out selections) as Primary;
             if(primary != null)
             {
                 m_bipedModel.SetPrimaryWeapon(primary.bipedSprites);
             }
 
             // get and set off-hand:
-            OffHand offHand = inventory.GetSlotSelection(SlotData.Kind.OFF_HAND, out rank) as OffHand;
+            OffHand offHand = inventory.GetSlotSelection(SlotData.Kind.OFF_HAND, out selections) as OffHand;
             if(offHand != null)
             {
                 m_bipedModel.SetOffHandWeapon(offHand.bipedSprites);

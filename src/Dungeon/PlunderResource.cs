@@ -56,11 +56,11 @@ namespace Dungeon
             {
                 D[] list = Resources.LoadAll<D>(m_resourcePath);
 
-                foreach (D plunder in list)
+                foreach (D data in list)
                 {
                     // Dictionary.Add throws if two assets share a name, and calling LoadData twice
                     // also throws on the first repeat.
-                    m_dataByName.Add(plunder.name, plunder);
+                    m_dataByName.Add(data.name, data);
                 }
 
                 if (m_dataByName.Count < 1)

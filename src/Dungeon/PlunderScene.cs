@@ -111,7 +111,7 @@ namespace Dungeon
         private void SetList(SlotListInterface list)
         {
             SlotInterface selectSlot = null;
-            int selectSwap = -1;
+            int selectIndex = -1;
             int index = 0;
             if (list != null) {
                 List<SlotInterface> slotObjs = list.GetListItems(null);
@@ -137,14 +137,14 @@ namespace Dungeon
                     }
                     if (selectSlot == null) {
                         selectSlot = slotObj;
-                        selectSwap = index;
+                        selectIndex = index;
                     }
                     index++;
                 }
             }
             SetListSize(index);
             // With an empty list this passes null, which only clears the outlines.
-            OnSlotSelect(selectSlot, selectSwap);
+            OnSlotSelect(selectSlot, selectIndex);
             m_itemScrollbar.value = 1f;
         }
         

@@ -55,9 +55,9 @@ namespace Dungeon
 
         public void Refresh(Player player)
         {
-            int selectSlot;
+            int selections;
             // Only the potion currently selected in the potion slot is offered for refill.
-            Potion selectedPotion = player.inventory.GetSlotSelection(SlotData.Kind.POTION, out selectSlot) as Potion;
+            Potion selectedPotion = player.inventory.GetSlotSelection(SlotData.Kind.POTION, out selections) as Potion;
 
             m_refills.Clear();
 
