@@ -114,7 +114,7 @@ namespace Dungeon
             SetItem(0, "Percent", percent + "%");
             // Current and max are both the uses count, so this always reads "N of N".
             SetRemaining(0, "Uses", uses, uses);
-            SetItem(0, "Max Uses", 20.ToString());
+            SetItem(0, "Max Uses", Potion.USES_MAX.ToString());
         }
 
         public void SetGadget(GadgetData gadget, int condition)

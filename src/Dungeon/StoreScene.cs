@@ -643,7 +643,7 @@ namespace Dungeon
 
                 // Caps owned items per slot at four; on the fourth, the popup offers no purchase,
                 // and both of its handlers are BuyCancelled.
-                if (plunders.Count < 4)
+                if (plunders.Count < Inventory.SLOT_MAXIMUM)
                 {
                     m_confirmPopup.Initialize("Buy Item", "Do you wish to buy " + slotObj.slotDisplayName + " for "
                         + slotObj.slotCost + " gold?", BuyAccepted, Color.green, "Spend Gold", QuareVia.PopupModel.Close.YES, BuyCancelled);

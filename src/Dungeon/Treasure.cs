@@ -107,7 +107,7 @@ namespace Dungeon
         {
 			int		gold	= 0;
 			if (slotObj != null)
-				gold = (slotObj.slotCost * Treasure.CASH_OUT_PERCENTAGE) / Treasure.GOLD_PER_RUBY;
+				gold = (slotObj.slotCost * Treasure.CASH_OUT_PERCENTAGE) / 100;
             return gold ;
         }
 

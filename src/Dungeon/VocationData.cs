@@ -91,9 +91,9 @@ namespace Dungeon
         /// </summary>
         public static int GetExperienceFromLevel(int level, out int nextExperience)
         {
-            if (level > 10)
+            if (level > Player.PLAYER_LEVEL_MAX)
             {
-                level = 10;
+                level = Player.PLAYER_LEVEL_MAX;
             }
             int experience = 0;
             for (int i = 1; i <= level; i++)
@@ -112,7 +112,7 @@ namespace Dungeon
             {
                 nextExperience = experience + 750;
             }
-            else if (level < 10)
+            else if (level < Player.PLAYER_LEVEL_MAX)
             {
                 nextExperience = experience + level * 1500;
             }
@@ -136,17 +136,17 @@ namespace Dungeon
             equipment = new List<Plunder>();
             // Expects 11 entries, for levels 0 to 10; with fewer, the loop stops early and the
             // level is capped at the count.
-            if (m_levels.Count != 11)
+            if (m_levels.Count != Player.PLAYER_LEVEL_MAX + 1)
             {
                 Debug.LogError("VocationData level count does not match player maximum + 1: " + m_levels.Count);
             }
-            for (; level <= 10 && level < m_levels.Count; level++)
+            for (; level <= Player.PLAYER_LEVEL_MAX && level < m_levels.Count; level++)
             {
                 m_levels[level].TuneAttributes(tune);
                 m_levels[level].AddEquipment(equipment);
                 int nextExperience;
                 int check = GetExperienceFromLevel(level + 1, out nextExperience);
-                if (level == 10 || experience < check)
+                if (level == Player.PLAYER_LEVEL_MAX || experience < check)
                 {
                     break;
                 }
