@@ -260,8 +260,8 @@ namespace Dungeon
         {
             if (player != null)
             {
-                int level;
-                Plunder plunder = player.inventory.GetSlotSelection(SlotData.Kind.PRIMARY, out level);
+                int selections;
+                Plunder plunder = player.inventory.GetSlotSelection(SlotData.Kind.PRIMARY, out selections);
                 if (plunder is AssaultInterface)
                 {
                     return plunder as AssaultInterface;

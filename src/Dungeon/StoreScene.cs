@@ -99,10 +99,10 @@ namespace Dungeon
             // the store, and its Things are destroyed on shutdown.
             m_player = Player.Create(new FunTileCore.RoleLocation(-100, -100, 0f), playerSave);
 
-            int index;
+            int selections;
             // Assumes the inventory always has a potion slot selection; a null here would throw on
             // the uses check below.
-            Potion slotObj = m_player.inventory.GetSlotSelection(SlotData.Kind.POTION, out index) as Potion;
+            Potion slotObj = m_player.inventory.GetSlotSelection(SlotData.Kind.POTION, out selections) as Potion;
 
             bool complete;
 
@@ -235,8 +235,8 @@ namespace Dungeon
 
         private void SetDisplayPlayer()
         {
-            int index;
-            Potion potion = m_player.inventory.GetSlotSelection(SlotData.Kind.POTION, out index) as Potion;
+            int selections;
+            Potion potion = m_player.inventory.GetSlotSelection(SlotData.Kind.POTION, out selections) as Potion;
 
             m_potionDisplay.text = potion.uses.ToString();
             m_goldDisplay.text = string.Format("{0:n0}", m_player.inventory.treasure.convertedGold);

@@ -147,8 +147,8 @@ namespace Dungeon
 
         void InitializeSlot(SlotData.Kind kind, SlotModel slot)
         {
-            int handItemIndex;
-            Plunder plunder = m_player.inventory.GetSlotSelection(kind, out handItemIndex);
+            int selections;
+            Plunder plunder = m_player.inventory.GetSlotSelection(kind, out selections);
 
             slot.Initialize(m_player, QuareVia.BoolActive.ACTIVE, kind, plunder, OnSlotSelect);
         }
@@ -159,8 +159,8 @@ namespace Dungeon
         /// </summary>
         void RefreshSlot(SlotModel slot)
         {
-            int handItemIndex;
-            Plunder plunder = m_player.inventory.GetSlotSelection(slot.slot, out handItemIndex);
+            int selections;
+            Plunder plunder = m_player.inventory.GetSlotSelection(slot.slot, out selections);
 
             slot.Refresh(QuareVia.BoolActive.ACTIVE, plunder);
         }
