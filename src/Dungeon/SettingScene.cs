@@ -152,8 +152,7 @@ namespace Dungeon
                 m_musicDelay -= Time.deltaTime;
 
 				if (m_musicDelay <= 0.0f)
-					StopMusic()
-                        ;
+					StopMusic();
 			}
 
 			// See if we've finished a delay to start the play back

@@ -15,8 +15,7 @@ namespace Dungeon
         private SkillBoost() {}
         public static void SetupFactory()
         {
-            string resourcePath = "Dungeon/Plunders/Skills";
-            s_resources = new PlunderResource<SkillBoost, SkillBoostData>(Factory, resourcePath);
+            s_resources = new PlunderResource<SkillBoost, SkillBoostData>(Factory, "Dungeon/Plunders/Skills");
             Plunder.AddFactory(typeof(SkillBoost), typeof(SkillBoostData), s_resources);
         }
 
@@ -111,8 +110,7 @@ namespace Dungeon
             AssaultSkill skill = m_data.GetBoost(level, out skillLevel);
             if (skill != null && skill.attackAspect != null)
             {
-                SlotValueData data = new SlotValueData(skill.attackAspect.iconSprite, string.Empty);
-                list.Add(data);
+                list.Add(new SlotValueData(skill.attackAspect.iconSprite, string.Empty));
             }
 
             return list;

@@ -82,7 +82,7 @@ namespace Dungeon
 		{
 			// Every call builds a new model on the small layer. Monster.Release destroys the
 			// instance.
-			SlimeModel model = Instantiate(m_modelPrefab) as SlimeModel;
+			SlimeModel model = Instantiate(m_modelPrefab);
 			model.SetSkin(m_spriteSkin);
 			model.SetLayer(MonsterData.MONSTER_SMALL_LAYER);
 			return model;

@@ -140,9 +140,7 @@ namespace Dungeon
 
         void RefreshTrait(TraitModel model, Attributes attributes)
         {
-            int value = attributes.GetTrait(model.trait);
-
-            model.Refresh(value);
+            model.Refresh(attributes.GetTrait(model.trait));
         }
 
         void InitializeSlot(SlotData.Kind kind, SlotModel slot)
