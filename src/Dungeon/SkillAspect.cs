@@ -166,7 +166,7 @@ namespace Dungeon
 
             @param level The level.
             @param attributes The attributes to factor in boosts.
-            @return The Pango markup.
+            @return The rich text markup.
          */
         public string GetSlotDetail(int level, Attributes attributes)
         {
