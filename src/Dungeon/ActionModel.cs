@@ -155,8 +155,8 @@ namespace Dungeon
         /// </summary>
         void SlotHandler(SlotInterface slotObj)
         {
-            int index;
-            Plunder item = m_player.inventory.GetSlotSelection(slotObj.slot, out index);
+            int selections;
+            Plunder item = m_player.inventory.GetSlotSelection(slotObj.slot, out selections);
             if (item != null)
             {
                 // This item is special, has an action

@@ -197,8 +197,8 @@ namespace Dungeon
 
         private void HandleAnimationEvent(string eventName)
         {
-            if (eventName == "Step") {
-            } else if (eventName == "AttackStart" || eventName == "AttackPeak" || eventName == "AttackEnd") {
+            if (eventName == AnimationModel.STEP_EVENT) {
+            } else if (eventName == AnimationModel.ATTACK_START_EVENT || eventName == AnimationModel.ATTACK_PEAK_EVENT || eventName == AnimationModel.ATTACK_END_EVENT) {
             }
         }
 

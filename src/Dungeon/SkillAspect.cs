@@ -26,7 +26,7 @@ namespace Dungeon
         {
             // The resource folder must match SkillAspectData.RESOURCE_FOLDER; SkillAssault uses
             // the same folder.
-            s_resources = new PlunderResource<SkillAspect, SkillAspectData>(Factory, "Dungeon/Plunders/Skills");
+            s_resources = new PlunderResource<SkillAspect, SkillAspectData>(Factory, SkillAspectData.RESOURCE_FOLDER);
             Plunder.AddFactory(typeof(SkillAspect), typeof(SkillAspectData), s_resources);
         }
 

@@ -27,7 +27,7 @@ namespace Dungeon
         {
             // This shares the skill folder with SkillAspect; the data type tells the two factories
             // apart.
-            s_resources = new PlunderResource<SkillAssault, SkillAssaultData>(Factory, "Dungeon/Plunders/Skills");
+            s_resources = new PlunderResource<SkillAssault, SkillAssaultData>(Factory, SkillAssaultData.RESOURCE_FOLDER);
             Plunder.AddFactory(typeof(SkillAssault), typeof(SkillAssaultData), s_resources);
         }
 

@@ -15,7 +15,7 @@ namespace Dungeon
         private SkillBoost() {}
         public static void SetupFactory()
         {
-            s_resources = new PlunderResource<SkillBoost, SkillBoostData>(Factory, "Dungeon/Plunders/Skills");
+            s_resources = new PlunderResource<SkillBoost, SkillBoostData>(Factory, SkillBoostData.RESOURCE_FOLDER);
             Plunder.AddFactory(typeof(SkillBoost), typeof(SkillBoostData), s_resources);
         }
 
